@@ -1,0 +1,159 @@
+/*
+ * Test helpers: reflection on the program's private members, and Modal, which answers the modal
+ * dialogs and message boxes that a user action opens, one step at a time, from a WinForms timer.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DiagAnywhereUtility.Tests
+{
+	static class Ui
+	{
+		const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		public const string RegistryPath = "SOFTWARE\\Advantech\\DiagAnywhere Utility";
+
+		public static T Get<T>(object o, string szName)
+		{
+			return (T)o.GetType().GetField(szName, All).GetValue(o);
+		}
+
+		public static void Set(object o, string szName, object value)
+		{
+			o.GetType().GetField(szName, All).SetValue(o, value);
+		}
+
+		public static object Call(object o, string szName, params object[] args)
+		{
+			return o.GetType().GetMethod(szName, All).Invoke(o, args);
+		}
+
+		public static void Click(object o, string szItem)
+		{
+			object item = o.GetType().GetField(szItem, All).GetValue(o);
+			if (item is ToolStripItem)
+				((ToolStripItem)item).PerformClick();
+			else
+				((Button)item).PerformClick();
+		}
+
+		/// <summary>The text of a Mono message box, or null for any other form.</summary>
+		public static string MessageText(Form form)
+		{
+			FieldInfo fi = form.GetType().GetField("msgbox_text", All);
+			return fi == null ? null : (string)fi.GetValue(form);
+		}
+
+		public static IEnumerable<Control> AllControls(Control parent)
+		{
+			foreach (Control c in parent.Controls) {
+				yield return c;
+				foreach (Control d in AllControls(c))
+					yield return d;
+			}
+		}
+
+		/// <summary>A program with no stored settings, as on the first run.</summary>
+		public static FormMain StartFresh(Modal modal)
+		{
+			Registry.LocalMachine.DeleteSubKeyTree(RegistryPath, false);
+			return Start(modal);
+		}
+
+		/// <summary>Shows FormMain; the registration prompt is cancelled and the trial notice confirmed.</summary>
+		public static FormMain Start(Modal modal)
+		{
+			modal.Answer<DialogFormRegister>(f => f.DialogResult = DialogResult.Cancel);
+			modal.Message(DialogResult.OK);
+			FormMain form = new FormMain();
+			form.Show();
+			Pump(() => modal.Done, 10000);
+			return form;
+		}
+
+		/// <summary>Closes the window without the prompts.</summary>
+		public static void Stop(FormMain form)
+		{
+			Set(form, "m_bDataChanged", false);
+			using (Modal modal = new Modal()) {
+				modal.Message(DialogResult.Yes);
+				form.Close();
+			}
+			form.Dispose();
+		}
+
+		public static void Pump(Func<bool> done, int iTimeout)
+		{
+			DateTime dtEnd = DateTime.Now.AddMilliseconds(iTimeout);
+			while (!done() && DateTime.Now < dtEnd) {
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+	}
+
+	class Modal : IDisposable
+	{
+		private readonly Timer m_timer = new Timer();
+		private readonly Queue<KeyValuePair<Predicate<Form>, Action<Form>>> m_steps = new Queue<KeyValuePair<Predicate<Form>, Action<Form>>>();
+		private bool m_bBusy;
+		private Form m_lastForm;
+		private DateTime m_dtLast;
+		public readonly List<string> Messages = new List<string>();
+
+		public Modal()
+		{
+			m_timer.Interval = 50;
+			m_timer.Tick += Tick;
+			m_timer.Start();
+		}
+
+		public bool Done { get { return m_steps.Count == 0; } }
+
+		/// <summary>The next modal form must be a T; the action answers it.</summary>
+		public Modal Answer<T>(Action<T> action) where T : Form
+		{
+			m_steps.Enqueue(new KeyValuePair<Predicate<Form>, Action<Form>>(f => f is T && Ui.MessageText(f) == null, f => action((T)f)));
+			return this;
+		}
+
+		/// <summary>The next modal form must be a message box; its text is recorded.</summary>
+		public Modal Message(DialogResult result)
+		{
+			m_steps.Enqueue(new KeyValuePair<Predicate<Form>, Action<Form>>(f => Ui.MessageText(f) != null, f => {
+				Messages.Add(Ui.MessageText(f));
+				f.DialogResult = result;
+			}));
+			return this;
+		}
+
+		private void Tick(object sender, EventArgs e)
+		{
+			if (m_bBusy || m_steps.Count == 0)
+				return;
+			Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+			// A form just answered may still be closing: it is left alone for half a second.
+			if (top == null || (top == m_lastForm && DateTime.Now < m_dtLast.AddMilliseconds(500)) || !m_steps.Peek().Key(top))
+				return;
+			// Posted rather than run here, so that a modal loop the step opens gets its own ticks.
+			m_bBusy = true;
+			top.BeginInvoke(new MethodInvoker(() => {
+				m_bBusy = false;
+				m_lastForm = top;
+				m_dtLast = DateTime.Now;
+				m_steps.Dequeue().Value(top);
+			}));
+		}
+
+		public void Dispose()
+		{
+			m_timer.Stop();
+			m_timer.Dispose();
+		}
+	}
+}
