@@ -925,20 +925,20 @@ namespace DiagAnywhereUtility
 					treeViewFavorites.BeginUpdate();
 					if (treeViewFavorites.SelectedNode.Index == 0)
 					{
-						treeViewFavorites.Nodes.Remove(groupTreeNode);
+						groupTreeNode.Remove();
 						treeViewFavorites.SelectedNode = treeViewFavorites.Nodes[0].Nodes[0];
 					}
 					else
 					{
 						treeViewFavorites.SelectedNode = groupTreeNode.PrevNode;
-						treeViewFavorites.Nodes.Remove(groupTreeNode);
+						groupTreeNode.Remove();
 					}
 					treeViewFavorites.EndUpdate();
 				}
 				else
 				{
 					treeViewFavorites.BeginUpdate();
-					treeViewFavorites.Nodes.Remove(groupTreeNode);
+					groupTreeNode.Remove();
 					treeViewFavorites.EndUpdate();
 					buttonNewDevice.Enabled = false;
 				}
@@ -975,20 +975,20 @@ namespace DiagAnywhereUtility
 					treeViewFavorites.BeginUpdate();
 					if (treeViewFavorites.SelectedNode.Index == 0)
 					{
-						treeViewFavorites.Nodes.Remove(deviceTreeNode);
+						deviceTreeNode.Remove();
 						treeViewFavorites.SelectedNode = treeViewFavorites.Nodes[0].Nodes[nTableIndex].Nodes[0];
 					}
 					else
 					{
 						treeViewFavorites.SelectedNode = deviceTreeNode.PrevNode;
-						treeViewFavorites.Nodes.Remove(deviceTreeNode);
+						deviceTreeNode.Remove();
 					}
 					treeViewFavorites.EndUpdate();
 				}
 				else
 				{
 					treeViewFavorites.BeginUpdate();
-					treeViewFavorites.Nodes.Remove(deviceTreeNode);
+					deviceTreeNode.Remove();
 					treeViewFavorites.EndUpdate();
 				}
 				CheckOKButton();

@@ -134,6 +134,8 @@ namespace DiagAnywhereUtility.Tests
 			using (Modal modal = new Modal()) {
 				FormMain form = Ui.StartFresh(modal);
 				try {
+					Ui.Get<FileDialog>(form, "openFileDialogMain").InitialDirectory = szDir;
+					Ui.Get<FileDialog>(form, "saveFileDialogMain").InitialDirectory = szDir;
 					Ui.Set(form, "m_dataSetFavorites", MakeFavorites());
 					Ui.Call(form, "RefreshDataChange", true);
 					Assert.Contains(" *'", form.Text);
@@ -157,7 +159,7 @@ namespace DiagAnywhereUtility.Tests
 					Ui.Click(form, "menuItemNewFavorites");
 					Assert.Null(Ui.Get<DataSet>(form, "m_dataSetFavorites"));
 					TreeView tree = Ui.Get<TreeView>(form, "treeViewMain");
-					Assert.Equal(0, tree.Nodes[1].Nodes.Count);
+					Assert.Empty(tree.Nodes[1].Nodes);
 
 					AnswerFile(modal, szFile);
 					Ui.Click(form, "toolStripButtonOpen");
