@@ -91,11 +91,13 @@ namespace DiagAnywhereUtility
 
 		/// <summary>
 		/// Any change away from the maximized state is undone at once, so the window cannot be
-		/// restored or shrunk and the logo keeps filling the screen.
+		/// restored or shrunk and the logo keeps filling the screen. Only while it is the active child:
+		/// under Mono, showing another child restores this one, and maximizing it then would pull it
+		/// back over the new child.
 		/// </summary>
 		private void FormFavorites_SizeChanged(object sender, System.EventArgs e)
 		{
-			if (WindowState != FormWindowState.Maximized)
+			if (WindowState != FormWindowState.Maximized && MdiParent.ActiveMdiChild == this)
 			{
                 WindowState = FormWindowState.Maximized;
 			}
