@@ -73,7 +73,7 @@ namespace DiagAnywhereUtility
 			// 
 			this.checkBoxDhcp.Location = new System.Drawing.Point(12, 10);
 			this.checkBoxDhcp.Name = "checkBoxDhcp";
-			this.checkBoxDhcp.Size = new System.Drawing.Size(250, 20);
+			this.checkBoxDhcp.Size = new System.Drawing.Size(290, 20);
 			this.checkBoxDhcp.TabIndex = 0;
 			this.checkBoxDhcp.Text = "Obtain an IP address automatically (DHCP)";
 			this.checkBoxDhcp.CheckedChanged += new System.EventHandler(this.checkBoxDhcp_CheckedChanged);
@@ -116,7 +116,7 @@ namespace DiagAnywhereUtility
 			// 
 			this.AcceptButton = this.buttonOK;
 			this.CancelButton = this.buttonCancel;
-			this.ClientSize = new System.Drawing.Size(272, 158);
+			this.ClientSize = new System.Drawing.Size(312, 158);
 			this.Controls.Add(this.checkBoxDhcp);
 			this.Controls.Add(this.buttonOK);
 			this.Controls.Add(this.buttonCancel);

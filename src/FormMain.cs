@@ -462,7 +462,7 @@ namespace DiagAnywhereUtility
 					// Only addresses containing a dot become adapter nodes, which keeps IPv6
 					// entries out of the tree and out of m_szAdapters.
 					if (szIPv4s[i].IndexOf(".") > 0) { // Show IPv4
-						if (i > 0)
+						if (m_szAdapters.Length > 0)
 							m_szAdapters += ";  ";
 						m_szAdapters += szIPv4s[i];
 						tnLan = new TreeNode(szIPv4s[i], 1, 2);

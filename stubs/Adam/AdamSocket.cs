@@ -1,6 +1,7 @@
 /*
  * Stand-in for the device maker's Adam library: only the member the program calls.
- * GetLocalNetwork lists this machine's adapter addresses (IPv4 and IPv6, loopback left out).
+ * GetLocalNetwork lists this machine's adapter addresses (IPv4 and IPv6); the loopback interface and
+ * loopback addresses are left out.
  */
 using System.Collections;
 using System.Net;
@@ -15,7 +16,8 @@ namespace Advantech.Adam
 			ArrayList lstIP = new ArrayList();
 			foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
 			{
-				if (nic.OperationalStatus != OperationalStatus.Up && nic.OperationalStatus != OperationalStatus.Unknown)
+				if (nic.NetworkInterfaceType == NetworkInterfaceType.Loopback ||
+					(nic.OperationalStatus != OperationalStatus.Up && nic.OperationalStatus != OperationalStatus.Unknown))
 					continue;
 				foreach (UnicastIPAddressInformation ua in nic.GetIPProperties().UnicastAddresses)
 				{

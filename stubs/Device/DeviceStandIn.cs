@@ -1,0 +1,184 @@
+/*
+ * Stand-in for the embedded devices (shared device-protocol.md). Serves every device listed in the
+ * device file, each on its own address: search, network setting read and apply on the UDP search
+ * port, and the remote agent search on the TCP agent port. Prints one line per request it serves.
+ * Usage: mono Device.exe [devices.txt] [searchPort] [agentPort]
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace DeviceStandIn
+{
+	class Device
+	{
+		public byte[] IP;
+		public byte[] Mac;
+		public int HardwareType;
+		public string Password;
+		public string Name;
+		public double[] Sensors;
+		public int Dhcp;
+		public byte[] SetIP, Mask = { 255, 255, 255, 0 }, Gateway;
+
+		/// <summary>Device record R: IP[4] MAC[6] HardwareType[1] NameLength[1] Name.</summary>
+		public byte[] Record()
+		{
+			byte[] byName = Encoding.ASCII.GetBytes(Name);
+			return IP.Concat(Mac).Concat(new[] { (byte)HardwareType, (byte)byName.Length }).Concat(byName).ToArray();
+		}
+	}
+
+	class Program
+	{
+		static readonly List<Device> m_devices = new List<Device>();
+		static readonly object m_lock = new object();
+
+		static void Log(string sz)
+		{
+			lock (m_lock)
+				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + sz);
+		}
+
+		static void Main(string[] args)
+		{
+			string szFile = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices.txt");
+			int iSearchPort = args.Length > 1 ? int.Parse(args[1]) : 5048;
+			int iAgentPort = args.Length > 2 ? int.Parse(args[2]) : 2394;
+			foreach (string szLine in File.ReadAllLines(szFile)) {
+				string[] f = szLine.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (f.Length < 5 || f[0].StartsWith("#"))
+					continue;
+				Device d = new Device();
+				d.IP = IPAddress.Parse(f[0]).GetAddressBytes();
+				d.Mac = Enumerable.Range(0, 6).Select(i => Convert.ToByte(f[1].Substring(i * 2, 2), 16)).ToArray();
+				d.HardwareType = int.Parse(f[2]);
+				d.Password = f[3];
+				d.Name = f[4];
+				d.Sensors = f.Skip(5).Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				d.SetIP = (byte[])d.IP.Clone();
+				d.Gateway = new byte[] { d.IP[0], d.IP[1], d.IP[2], 1 };
+				m_devices.Add(d);
+				Log("device " + f[0] + " " + d.Name);
+			}
+			new Thread(() => ServeTcp(iAgentPort, ServeAgent)) { IsBackground = true }.Start();
+			// One socket per device network, bound to its broadcast address (a /24), so that a
+			// request is known to be sent to that network. Networks the machine has no adapter
+			// for cannot be bound, and are reached only through the remote agent.
+			foreach (string szNetwork in m_devices.Select(d => d.IP[0] + "." + d.IP[1] + "." + d.IP[2] + ".255").Distinct()) {
+				Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+				sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+				try {
+					sock.Bind(new IPEndPoint(IPAddress.Parse(szNetwork), iSearchPort));
+				} catch (SocketException) {
+					Log("no adapter for " + szNetwork);
+					continue;
+				}
+				new Thread(() => ServeUdp(sock)) { IsBackground = true }.Start();
+			}
+			Thread.Sleep(Timeout.Infinite);
+		}
+
+		static Device ByMac(byte[] by, int iOffset)
+		{
+			return m_devices.FirstOrDefault(d => d.Mac.SequenceEqual(by.Skip(iOffset).Take(6)));
+		}
+
+		static bool SameNetwork(byte[] a, byte[] b)
+		{
+			return a[0] == b[0] && a[1] == b[1] && a[2] == b[2];
+		}
+
+		static void ServeUdp(Socket sock)
+		{
+			byte[] buf = new byte[1500];
+			IPAddress network = ((IPEndPoint)sock.LocalEndPoint).Address;
+			byte[] to = network.GetAddressBytes();
+			while (true) {
+				EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+				int n = sock.ReceiveFrom(buf, ref from);
+				if (n < 1)
+					continue;
+				if (buf[0] == 0x01) {
+					// Only the devices on the network the request was sent to answer.
+					foreach (Device d in m_devices.Where(d => SameNetwork(d.IP, to))) {
+						sock.SendTo(new byte[] { 0x01, 0x01 }.Concat(d.Record()).ToArray(), from);
+						Log("search from " + from + " to " + network + ": " + new IPAddress(d.IP) + " " + d.Name);
+					}
+				} else if (buf[0] == 0x02 && n >= 7) {
+					Device d = ByMac(buf, 1);
+					if (d == null || !SameNetwork(d.IP, to))
+						continue;
+					sock.SendTo(new byte[] { 0x02, 0x01, (byte)d.Dhcp }.Concat(d.SetIP).Concat(d.Mask).Concat(d.Gateway).ToArray(), from);
+					Log("network read " + d.Name + ": dhcp " + d.Dhcp + " " + new IPAddress(d.SetIP) + " " + new IPAddress(d.Mask) + " " + new IPAddress(d.Gateway));
+				} else if (buf[0] == 0x03 && n >= 20) {
+					Device d = ByMac(buf, 1);
+					if (d == null || !SameNetwork(d.IP, to))
+						continue;
+					byte[] ip = buf.Skip(8).Take(4).ToArray();
+					byte byStatus;
+					if (buf[7] == 0 && m_devices.Any(o => o != d && o.SetIP.SequenceEqual(ip))) {
+						byStatus = 2;
+					} else {
+						d.Dhcp = buf[7];
+						d.SetIP = ip;
+						d.Mask = buf.Skip(12).Take(4).ToArray();
+						d.Gateway = buf.Skip(16).Take(4).ToArray();
+						byStatus = 1;
+					}
+					sock.SendTo(new byte[] { 0x03, byStatus }, from);
+					Log("network apply " + d.Name + ": dhcp " + buf[7] + " " + new IPAddress(ip) + (byStatus == 2 ? " conflict" : " applied"));
+				}
+			}
+		}
+
+		static void ServeTcp(int iPort, Action<Device, NetworkStream> serve)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Any, iPort);
+			listener.Start();
+			while (true) {
+				TcpClient client = listener.AcceptTcpClient();
+				new Thread(() => {
+					using (client) {
+						try {
+							byte[] local = ((IPEndPoint)client.Client.LocalEndPoint).Address.GetAddressBytes();
+							Device d = m_devices.FirstOrDefault(x => x.IP.SequenceEqual(local));
+							if (d != null)
+								serve(d, client.GetStream());
+						} catch (Exception e) {
+							Log("tcp " + iPort + ": " + e.Message);
+						}
+					}
+				}) { IsBackground = true }.Start();
+			}
+		}
+
+		static byte[] ReadExactly(Stream stream, int iLength)
+		{
+			byte[] by = new byte[iLength];
+			for (int i = 0; i < iLength; ) {
+				int n = stream.Read(by, i, iLength - i);
+				if (n <= 0)
+					throw new IOException("closed");
+				i += n;
+			}
+			return by;
+		}
+
+		static void ServeAgent(Device d, NetworkStream stream)
+		{
+			byte[] header = ReadExactly(stream, 14);
+			if (header[0] == 0x84) {
+				// As remote agent it lists every device it knows.
+				byte[] reply = new byte[] { 0x84, 0x01, (byte)m_devices.Count }.Concat(m_devices.SelectMany(x => x.Record())).ToArray();
+				stream.Write(reply, 0, reply.Length);
+				Log("agent search at " + d.Name + ": " + m_devices.Count + " devices");
+			}
+		}
+	}
+}
