@@ -1,11 +1,16 @@
 /*
  * Stand-in for the embedded devices (shared device-protocol.md). Serves every device listed in the
  * device file, each on its own address: search, network setting read and apply on the UDP search
- * port, and the remote agent search on the TCP agent port. Prints one line per request it serves.
- * Usage: mono Device.exe [devices.txt] [searchPort] [agentPort]
+ * port, the remote agent search on the TCP agent port, the remote screen on the control port and
+ * file transfer on the FTP port. Its screen is a picture it draws: the device's name, its clock and
+ * the last input it received. Files sent to it land in $TMPDIR/device-standin/<address>/.
+ * Prints one line per request it serves.
+ * Usage: mono Device.exe [devices.txt] [searchPort] [agentPort] [controlPort] [ftpPort]
  */
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -25,6 +30,8 @@ namespace DeviceStandIn
 		public double[] Sensors;
 		public int Dhcp;
 		public byte[] SetIP, Mask = { 255, 255, 255, 0 }, Gateway;
+		public string LastInput = "none";
+		public TimeSpan ClockOffset;
 
 		/// <summary>Device record R: IP[4] MAC[6] HardwareType[1] NameLength[1] Name.</summary>
 		public byte[] Record()
@@ -50,6 +57,8 @@ namespace DeviceStandIn
 			string szFile = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices.txt");
 			int iSearchPort = args.Length > 1 ? int.Parse(args[1]) : 5048;
 			int iAgentPort = args.Length > 2 ? int.Parse(args[2]) : 2394;
+			int iControlPort = args.Length > 3 ? int.Parse(args[3]) : 987;
+			int iFtpPort = args.Length > 4 ? int.Parse(args[4]) : 2395;
 			foreach (string szLine in File.ReadAllLines(szFile)) {
 				string[] f = szLine.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (f.Length < 5 || f[0].StartsWith("#"))
@@ -67,6 +76,8 @@ namespace DeviceStandIn
 				Log("device " + f[0] + " " + d.Name);
 			}
 			new Thread(() => ServeTcp(iAgentPort, ServeAgent)) { IsBackground = true }.Start();
+			new Thread(() => ServeTcp(iControlPort, ServeControl)) { IsBackground = true }.Start();
+			new Thread(() => ServeTcp(iFtpPort, ServeFtp)) { IsBackground = true }.Start();
 			// One socket per device network, bound to its broadcast address (a /24), so that a
 			// request is known to be sent to that network. Networks the machine has no adapter
 			// for cannot be bound, and are reached only through the remote agent.
@@ -179,6 +190,71 @@ namespace DeviceStandIn
 				stream.Write(reply, 0, reply.Length);
 				Log("agent search at " + d.Name + ": " + m_devices.Count + " devices");
 			}
+		}
+	
+		static string ReadString(Stream stream)
+		{
+			int n = ReadExactly(stream, 1)[0];
+			return Encoding.ASCII.GetString(ReadExactly(stream, n));
+		}
+
+		static byte[] DrawScreen(Device d)
+		{
+			using (Bitmap bmp = new Bitmap(320, 240))
+			using (Graphics g = Graphics.FromImage(bmp))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 14)) {
+				g.Clear(Color.DarkSlateBlue);
+				g.DrawString(d.Name, font, Brushes.White, 10, 20);
+				g.DrawString((DateTime.Now + d.ClockOffset).ToString("yyyy-MM-dd HH:mm:ss"), font, Brushes.White, 10, 80);
+				g.DrawString("input: " + d.LastInput, font, Brushes.Yellow, 10, 140);
+				MemoryStream ms = new MemoryStream();
+				bmp.Save(ms, ImageFormat.Png);
+				return ms.ToArray();
+			}
+		}
+
+		static void ServeControl(Device d, NetworkStream stream)
+		{
+			bool bOK = ReadString(stream) == d.Password;
+			stream.WriteByte((byte)(bOK ? 1 : 0));
+			Log("control " + d.Name + ": " + (bOK ? "password accepted" : "wrong password"));
+			if (!bOK)
+				return;
+			Thread reader = new Thread(() => {
+				try {
+					string[] szTypes = { "", "move", "down", "up", "key" };
+					while (true) {
+						byte[] e = ReadExactly(stream, 6);
+						string sz = (e[0] < szTypes.Length ? szTypes[e[0]] : "type " + e[0]) + " " + BitConverter.ToUInt16(e, 1) + "," + BitConverter.ToUInt16(e, 3) + " " + e[5];
+						d.LastInput = sz;
+						Log("control " + d.Name + " input: " + sz);
+					}
+				} catch (Exception) {
+				}
+			}) { IsBackground = true };
+			reader.Start();
+			while (reader.IsAlive) {
+				byte[] png = DrawScreen(d);
+				stream.Write(BitConverter.GetBytes(png.Length), 0, 4);
+				stream.Write(png, 0, png.Length);
+				Thread.Sleep(500);
+			}
+			Log("control " + d.Name + ": closed");
+		}
+
+		static void ServeFtp(Device d, NetworkStream stream)
+		{
+			bool bOK = ReadString(stream) == d.Password;
+			string szName = Path.GetFileName(ReadString(stream));
+			long lLength = BitConverter.ToInt64(ReadExactly(stream, 8), 0);
+			byte[] by = ReadExactly(stream, (int)lLength);
+			if (bOK) {
+				string szDir = Path.Combine(Path.GetTempPath(), "device-standin", new IPAddress(d.IP).ToString());
+				Directory.CreateDirectory(szDir);
+				File.WriteAllBytes(Path.Combine(szDir, szName), by);
+			}
+			stream.WriteByte((byte)(bOK ? 1 : 0));
+			Log("file " + szName + " (" + lLength + " bytes) to " + d.Name + ": " + (bOK ? "stored" : "wrong password"));
 		}
 	}
 }
