@@ -539,7 +539,8 @@ namespace DiagAnywhereUtility
 						m_szCorrectPassword = m_szPassword;
 					}
 					// The status bar is updated only when the state changes, so polling every 2 s
-					// does not rewrite the same text.
+					// does not rewrite the same text; until a session was accepted once, a failed
+					// poll replaces the "Connecting" text.
 					if(bStatus!=m_bConnected)
 					{
 						m_statusBarMain.Text = "Connected to the device '" + adamRemote1.RemoteIP + "'!";
@@ -547,7 +548,7 @@ namespace DiagAnywhereUtility
 					}
 				}else
 				{
-					if(bStatus!=m_bConnected)
+					if(bStatus!=m_bConnected || m_szCorrectPassword==null)
 					{
 						m_statusBarMain.Text = "Not connected to the device '" + adamRemote1.RemoteIP + "'!";
 						m_bConnected = bStatus;

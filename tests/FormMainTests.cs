@@ -31,7 +31,7 @@ namespace DiagAnywhereUtility.Tests
 			return ds;
 		}
 
-		static void AnswerFile(Modal modal, string szPath)
+		internal static void AnswerFile(Modal modal, string szPath)
 		{
 			modal.Answer<Form>(f => {
 				ComboBox name = Ui.AllControls(f).OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
