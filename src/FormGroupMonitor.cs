@@ -101,6 +101,20 @@ namespace DiagAnywhereUtility
     }
     #endregion
 
+    /// <summary>
+    /// The row behind a tile: tiles exist only for the checked rows, in row order.
+    /// </summary>
+    private int TileRow(int iTile)
+    {
+      int i = 0;
+      for (; i < m_listViewGroup.Items.Count; i++)
+      {
+        if (m_listViewGroup.Items[i].Checked && iTile-- == 0)
+          break;
+      }
+      return i;
+    }
+
     #region Rearrange the remote displays
     private void ArrangeRemote()
     {      
@@ -287,7 +301,7 @@ namespace DiagAnywhereUtility
       {
         if (m_iCount < m_iTotal)
         {
-          adamRemotes[m_iCount].Start(m_dataSetFavorites.Tables[m_szGroupName].Rows[m_iCount]["Pwd"].ToString());
+          adamRemotes[m_iCount].Start(m_dataSetFavorites.Tables[m_szGroupName].Rows[TileRow(m_iCount)]["Pwd"].ToString());
           m_iCount++;
         }
         else
@@ -306,7 +320,7 @@ namespace DiagAnywhereUtility
         if (!adamRemotes[m_iCount].ConnectionAlive) 
         {
           adamRemotes[m_iCount].Stop();
-          adamRemotes[m_iCount].Start(m_dataSetFavorites.Tables[m_szGroupName].Rows[m_iCount]["Pwd"].ToString());
+          adamRemotes[m_iCount].Start(m_dataSetFavorites.Tables[m_szGroupName].Rows[TileRow(m_iCount)]["Pwd"].ToString());
         }
         // Wraps back to the first device after the last one.
         if (m_iCount < (m_iTotal - 1))
