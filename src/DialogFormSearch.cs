@@ -2,7 +2,8 @@
  * The dialog that talks to the devices (shared device-protocol.md): LAN or remote agent search,
  * reading and applying a device's network setting, and the group actions (time sync, wake-up,
  * shutdown). The work runs on a thread while the progress bar counts the timeout; a search or
- * network dialog closes itself when it is done.
+ * network dialog closes itself when it is done, a group action lists each device's result and stays
+ * open until the user closes it.
  */
 using System;
 using System.Collections;
@@ -24,6 +25,8 @@ namespace DiagAnywhereUtility
 		private System.Windows.Forms.Label labelStatus;
 		private System.Windows.Forms.ProgressBar progressBar1;
 		private System.Windows.Forms.Timer timer1;
+		private System.Windows.Forms.ListBox listBoxResult;
+		private System.Windows.Forms.Button buttonClose;
 		private Thread m_thread;
 		private volatile bool m_bDone;
 		private DateTime m_dtStart;
@@ -96,6 +99,8 @@ namespace DiagAnywhereUtility
 			this.labelStatus = new System.Windows.Forms.Label();
 			this.progressBar1 = new System.Windows.Forms.ProgressBar();
 			this.timer1 = new System.Windows.Forms.Timer(this.components);
+			this.listBoxResult = new System.Windows.Forms.ListBox();
+			this.buttonClose = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
 			// labelStatus
@@ -116,12 +121,31 @@ namespace DiagAnywhereUtility
 			this.timer1.Interval = 100;
 			this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
 			// 
+			// listBoxResult
+			// 
+			this.listBoxResult.Location = new System.Drawing.Point(12, 66);
+			this.listBoxResult.Name = "listBoxResult";
+			this.listBoxResult.Size = new System.Drawing.Size(300, 160);
+			this.listBoxResult.Visible = false;
+			// 
+			// buttonClose
+			// 
+			this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.buttonClose.Enabled = false;
+			this.buttonClose.Location = new System.Drawing.Point(237, 234);
+			this.buttonClose.Name = "buttonClose";
+			this.buttonClose.Size = new System.Drawing.Size(75, 23);
+			this.buttonClose.Text = "Close";
+			this.buttonClose.Visible = false;
+			// 
 			// DialogFormSearch
 			// 
 			this.ClientSize = new System.Drawing.Size(324, 70);
 			this.ControlBox = false;
 			this.Controls.Add(this.labelStatus);
 			this.Controls.Add(this.progressBar1);
+			this.Controls.Add(this.listBoxResult);
+			this.Controls.Add(this.buttonClose);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.Name = "DialogFormSearch";
 			this.ShowInTaskbar = false;
@@ -132,10 +156,19 @@ namespace DiagAnywhereUtility
 		}
 		#endregion
 
+		private bool GroupMode
+		{
+			get { return m_lstIP != null || m_lstMac != null; }
+		}
+
 		private void DialogFormSearch_Shown(object sender, System.EventArgs e)
 		{
-			if (m_iMode >= 0)
+			if (m_iMode >= 0 || GroupMode)
 				labelStatus.Text = "Communicating with the device, please wait...";
+			if (GroupMode) {
+				ClientSize = new System.Drawing.Size(324, 266);
+				listBoxResult.Visible = buttonClose.Visible = true;
+			}
 			m_dtStart = DateTime.Now;
 			m_thread = new Thread(new ThreadStart(Run));
 			m_thread.IsBackground = true;
@@ -149,7 +182,13 @@ namespace DiagAnywhereUtility
 			progressBar1.Value = (int)(Math.Min(1.0, dblPart) * progressBar1.Maximum);
 			if (m_bDone) {
 				timer1.Enabled = false;
-				DialogResult = DialogResult.OK;
+				if (GroupMode) {
+					labelStatus.Text = "Done.";
+					progressBar1.Value = progressBar1.Maximum;
+					buttonClose.Enabled = true;
+				} else {
+					DialogResult = DialogResult.OK;
+				}
 			}
 		}
 
@@ -165,6 +204,11 @@ namespace DiagAnywhereUtility
 					ReadNetwork();
 				} else if (m_iMode == 1) {
 					ApplyNetwork();
+				} else if (m_lstMac != null) {
+					WakeUp();
+				} else {
+					for (int i = 0; i < m_lstIP.Count; i++)
+						Report(m_lstIP[i] + ": " + (m_lstPassword == null ? TimeSync(i) : Shutdown(i)));
 				}
 			} catch {
 			}
@@ -324,6 +368,91 @@ namespace DiagAnywhereUtility
 			Array.Copy(m_byGateway, 0, byRequest, 16, 4);
 			foreach (byte[] by in Exchange(byRequest, 0x03, true))
 				m_iDhcpOK = by[1];
+		}
+
+		private void Report(string sz)
+		{
+			BeginInvoke(new MethodInvoker(() => listBoxResult.Items.Add(sz)));
+		}
+
+		/// <summary>
+		/// One request on the device's agent port with its own timeout; returns the reply, or null.
+		/// </summary>
+		private byte[] AgentRequest(int i, byte[] byRequest, int iReply)
+		{
+			int iTimeout = Convert.ToInt32(m_lstTimeout[i]);
+			try {
+				using (TcpClient tcp = new TcpClient()) {
+					IAsyncResult ar = tcp.BeginConnect(m_lstIP[i].ToString(), m_iAgentPort, null, null);
+					if (!ar.AsyncWaitHandle.WaitOne(iTimeout))
+						return null;
+					tcp.EndConnect(ar);
+					tcp.ReceiveTimeout = iTimeout;
+					NetworkStream stream = tcp.GetStream();
+					stream.Write(byRequest, 0, byRequest.Length);
+					byte[] by = new byte[iReply];
+					int iRead = 0, n;
+					while (iRead < iReply && (n = stream.Read(by, iRead, iReply - iRead)) > 0)
+						iRead += n;
+					return iRead == iReply ? by : null;
+				}
+			} catch {
+				return null;
+			}
+		}
+
+		/// <summary>0x82: sets the device's clock to this PC's local time.</summary>
+		private string TimeSync(int i)
+		{
+			DateTime dtNow = DateTime.Now;
+			byte[] byHeader = new byte[14];
+			byHeader[0] = 0x82;
+			BitConverter.GetBytes((ushort)dtNow.Year).CopyTo(byHeader, 1);
+			byHeader[3] = (byte)dtNow.Month;
+			byHeader[4] = (byte)dtNow.Day;
+			byHeader[5] = (byte)dtNow.Hour;
+			byHeader[6] = (byte)dtNow.Minute;
+			byHeader[7] = (byte)dtNow.Second;
+			byte[] by = AgentRequest(i, byHeader, 2);
+			return (by != null && by[0] == 0x82 && by[1] == 0x01) ? "Synchronized" : "Failed";
+		}
+
+		/// <summary>0x83 with the device's own password.</summary>
+		private string Shutdown(int i)
+		{
+			byte[] byPassword = Encoding.ASCII.GetBytes(m_lstPassword[i].ToString());
+			byte[] byRequest = new byte[14 + byPassword.Length];
+			byRequest[0] = 0x83;
+			byRequest[13] = (byte)byPassword.Length;
+			byPassword.CopyTo(byRequest, 14);
+			byte[] by = AgentRequest(i, byRequest, 2);
+			if (by == null || by[0] != 0x83)
+				return "Failed";
+			return by[1] == 1 ? "Shutting down" : "Wrong password";
+		}
+
+		/// <summary>The magic packet (6 x 0xFF, the MAC 16 times) to every adapter's broadcast address on port 9.</summary>
+		private void WakeUp()
+		{
+			using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0))) {
+				udp.EnableBroadcast = true;
+				foreach (string szMac in m_lstMac) {
+					byte[] byPacket = new byte[102];
+					for (int i = 0; i < 6; i++)
+						byPacket[i] = 0xFF;
+					for (int i = 0; i < 96; i++)
+						byPacket[6 + i] = Convert.ToByte(szMac.Substring((i % 6) * 2, 2), 16);
+					int iSent = 0;
+					foreach (IPAddress broadcast in GetBroadcasts()) {
+						try {
+							udp.Send(byPacket, byPacket.Length, new IPEndPoint(broadcast, 9));
+							iSent++;
+						} catch (SocketException) {
+						}
+					}
+					Report(szMac + ": " + (iSent > 0 ? "Magic packet sent" : "Failed"));
+				}
+			}
 		}
 		#endregion
 	}

@@ -870,6 +870,9 @@ namespace DiagAnywhereUtility
 					"The device IP is unknown! You cannot monitor this device!",
 					"DiagAnywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				e.NewValue = CheckState.Unchecked;
+				// Mono's ListView does not read NewValue back, so the check is taken off again.
+				ListViewItem item = listViewGroup.Items[e.Index];
+				BeginInvoke(new MethodInvoker(delegate { item.Checked = false; }));
 			}
 			//-- code end --
 		}

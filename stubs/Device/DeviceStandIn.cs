@@ -2,7 +2,8 @@
  * Stand-in for the embedded devices (shared device-protocol.md). Serves every device listed in the
  * device file, each on its own address: search, network setting read and apply on the UDP search
  * port, the remote agent search on the TCP agent port, the remote screen on the control port and
- * file transfer on the FTP port. Its screen is a picture it draws: the device's name, its clock and
+ * file transfer on the FTP port, health, time sync and shutdown on the agent port, and Wake-on-LAN on
+ * UDP port 9: a device that was shut down answers nothing but its magic packet. Its screen is a picture it draws: the device's name, its clock and
  * the last input it received. Files sent to it land in $TMPDIR/device-standin/<address>/.
  * Prints one line per request it serves.
  * Usage: mono Device.exe [devices.txt] [searchPort] [agentPort] [controlPort] [ftpPort]
@@ -32,6 +33,7 @@ namespace DeviceStandIn
 		public byte[] SetIP, Mask = { 255, 255, 255, 0 }, Gateway;
 		public string LastInput = "none";
 		public TimeSpan ClockOffset;
+		public volatile bool Down;
 
 		/// <summary>Device record R: IP[4] MAC[6] HardwareType[1] NameLength[1] Name.</summary>
 		public byte[] Record()
@@ -91,6 +93,10 @@ namespace DeviceStandIn
 					continue;
 				}
 				new Thread(() => ServeUdp(sock)) { IsBackground = true }.Start();
+				Socket wol = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+				wol.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+				wol.Bind(new IPEndPoint(IPAddress.Parse(szNetwork), 9));
+				new Thread(() => ServeWakeOnLan(wol)) { IsBackground = true }.Start();
 			}
 			Thread.Sleep(Timeout.Infinite);
 		}
@@ -117,19 +123,19 @@ namespace DeviceStandIn
 					continue;
 				if (buf[0] == 0x01) {
 					// Only the devices on the network the request was sent to answer.
-					foreach (Device d in m_devices.Where(d => SameNetwork(d.IP, to))) {
+					foreach (Device d in m_devices.Where(d => SameNetwork(d.IP, to) && !d.Down)) {
 						sock.SendTo(new byte[] { 0x01, 0x01 }.Concat(d.Record()).ToArray(), from);
 						Log("search from " + from + " to " + network + ": " + new IPAddress(d.IP) + " " + d.Name);
 					}
 				} else if (buf[0] == 0x02 && n >= 7) {
 					Device d = ByMac(buf, 1);
-					if (d == null || !SameNetwork(d.IP, to))
+					if (d == null || !SameNetwork(d.IP, to) || d.Down)
 						continue;
 					sock.SendTo(new byte[] { 0x02, 0x01, (byte)d.Dhcp }.Concat(d.SetIP).Concat(d.Mask).Concat(d.Gateway).ToArray(), from);
 					Log("network read " + d.Name + ": dhcp " + d.Dhcp + " " + new IPAddress(d.SetIP) + " " + new IPAddress(d.Mask) + " " + new IPAddress(d.Gateway));
 				} else if (buf[0] == 0x03 && n >= 20) {
 					Device d = ByMac(buf, 1);
-					if (d == null || !SameNetwork(d.IP, to))
+					if (d == null || !SameNetwork(d.IP, to) || d.Down)
 						continue;
 					byte[] ip = buf.Skip(8).Take(4).ToArray();
 					byte byStatus;
@@ -159,7 +165,7 @@ namespace DeviceStandIn
 						try {
 							byte[] local = ((IPEndPoint)client.Client.LocalEndPoint).Address.GetAddressBytes();
 							Device d = m_devices.FirstOrDefault(x => x.IP.SequenceEqual(local));
-							if (d != null)
+							if (d != null && !d.Down)
 								serve(d, client.GetStream());
 						} catch (Exception e) {
 							Log("tcp " + iPort + ": " + e.Message);
@@ -189,6 +195,71 @@ namespace DeviceStandIn
 				byte[] reply = new byte[] { 0x84, 0x01, (byte)m_devices.Count }.Concat(m_devices.SelectMany(x => x.Record())).ToArray();
 				stream.Write(reply, 0, reply.Length);
 				Log("agent search at " + d.Name + ": " + m_devices.Count + " devices");
+			} else if (header[0] == 0x81) {
+				int[] iValues = new int[8];
+				iValues[0] = CpuPercent();
+				iValues[1] = MemoryPercent();
+				for (int i = 0; i < 6; i++) {
+					double dbl = i < d.Sensors.Length ? d.Sensors[i] : -1;
+					iValues[2 + i] = dbl < 0 ? -1 : (int)Math.Round(dbl * (i < 2 ? 10 : 100));
+				}
+				byte[] reply = new byte[35];
+				reply[0] = 0x81;
+				reply[1] = 0x01;
+				for (int i = 0; i < 8; i++)
+					BitConverter.GetBytes(iValues[i]).CopyTo(reply, 2 + i * 4);
+				stream.Write(reply, 0, reply.Length);
+				Log("health " + d.Name + ": cpu " + iValues[0] + "% memory " + iValues[1] + "%");
+			} else if (header[0] == 0x82) {
+				DateTime dt = new DateTime(BitConverter.ToUInt16(header, 1), header[3], header[4], header[5], header[6], header[7]);
+				d.ClockOffset = dt - DateTime.Now;
+				stream.Write(new byte[] { 0x82, 0x01 }, 0, 2);
+				Log("time sync " + d.Name + ": " + dt.ToString("yyyy-MM-dd HH:mm:ss"));
+			} else if (header[0] == 0x83) {
+				string szPassword = Encoding.ASCII.GetString(ReadExactly(stream, header[13]));
+				bool bOK = szPassword == d.Password;
+				stream.Write(new byte[] { 0x83, (byte)(bOK ? 1 : 0) }, 0, 2);
+				d.Down = bOK;
+				Log("shutdown " + d.Name + ": " + (bOK ? "shutting down" : "wrong password"));
+			}
+		}
+
+		static long[] CpuTimes()
+		{
+			string[] f = File.ReadAllLines("/proc/stat")[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			long[] times = f.Skip(1).Select(long.Parse).ToArray();
+			return new[] { times.Sum(), times[3] + (times.Length > 4 ? times[4] : 0) };
+		}
+
+		static int CpuPercent()
+		{
+			long[] a = CpuTimes();
+			Thread.Sleep(100);
+			long[] b = CpuTimes();
+			long lTotal = b[0] - a[0];
+			return lTotal <= 0 ? 0 : (int)(100 * (lTotal - (b[1] - a[1])) / lTotal);
+		}
+
+		static int MemoryPercent()
+		{
+			Dictionary<string, long> mem = File.ReadAllLines("/proc/meminfo").Select(l => l.Split(':'))
+				.ToDictionary(p => p[0], p => long.Parse(p[1].Trim().Split(' ')[0]));
+			return (int)(100 - 100 * mem["MemAvailable"] / mem["MemTotal"]);
+		}
+
+		static void ServeWakeOnLan(Socket sock)
+		{
+			byte[] buf = new byte[1500];
+			while (true) {
+				EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+				int n = sock.ReceiveFrom(buf, ref from);
+				if (n < 102 || buf.Take(6).Any(b => b != 0xFF))
+					continue;
+				Device d = ByMac(buf, 6);
+				if (d == null)
+					continue;
+				d.Down = false;
+				Log("wake-on-lan " + d.Name + ": up");
 			}
 		}
 	
