@@ -140,6 +140,7 @@ namespace DiagAnywhereUtility
 			// 
 			// DialogFormSearch
 			// 
+			this.AcceptButton = this.buttonClose;
 			this.ClientSize = new System.Drawing.Size(324, 70);
 			this.ControlBox = false;
 			this.Controls.Add(this.labelStatus);
