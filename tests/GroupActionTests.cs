@@ -3,7 +3,6 @@
  * shutdown and wake-up actions, through FormFavoritesGroup as the program joins it.
  */
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -15,16 +14,8 @@ namespace DiagAnywhereUtility.Tests
 	{
 		static FormMain StartWithGroup(Modal modal)
 		{
-			FormMain form = Ui.StartFresh(modal);
-			DataSet ds = new DataSet();
-			DataTable dt = ds.Tables.Add("Line");
-			foreach (string c in new[] { "Name", "IP", "Pwd", "Tout", "Mac", "WolPwd" })
-				dt.Columns.Add(c);
-			dt.Rows.Add("Oven", "198.51.100.12", "pw12", "1000", "00D0C9000012", "");
-			dt.Rows.Add("Legacy", "198.51.100.13", "not-it", "1000", "00D0C9000013", "");
-			dt.Rows.Add("Ghost", "no-such-host.invalid", "x", "1000", "", "");
-			Ui.Set(form, "m_dataSetFavorites", ds);
-			Ui.Call(form, "RefreshFavorites");
+			FormMain form = Ui.StartWith(modal, Ui.Group("Line", "Oven 198.51.100.12 pw12 1000 00D0C9000012",
+				"Legacy 198.51.100.13 not-it 1000 00D0C9000013", "Ghost no-such-host.invalid x 1000"));
 			Ui.Get<int[]>(form, "m_iTimeout")[0] = 1000;
 			return form;
 		}

@@ -14,19 +14,11 @@ namespace DiagAnywhereUtility.Tests
 			return node.Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(s => s).ToArray();
 		}
 
-		static FormMain StartAndSearch(Modal modal)
-		{
-			FormMain form = Ui.StartFresh(modal);
-			Ui.Get<int[]>(form, "m_iTimeout")[0] = 1000;
-			Ui.Click(form, "toolStripButtonSearch");
-			return form;
-		}
-
 		[Fact]
 		public void SearchTheLanListsTheDevicesUnderTheirAdapter()
 		{
 			using (Modal modal = new Modal()) {
-				FormMain form = StartAndSearch(modal);
+				FormMain form = Ui.StartAndSearch(modal);
 				try {
 					TreeNode lan = Ui.Get<TreeView>(form, "treeViewMain").Nodes[0];
 					Assert.Equal(new[] { "198.51.100.1", "Others" }, lan.Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -63,7 +55,7 @@ namespace DiagAnywhereUtility.Tests
 		public void NetworkSettingReadsAppliesReportsConflictAndRefusesOldHardware()
 		{
 			using (Modal modal = new Modal()) {
-				FormMain form = StartAndSearch(modal);
+				FormMain form = Ui.StartAndSearch(modal);
 				try {
 					TreeView tree = Ui.Get<TreeView>(form, "treeViewMain");
 					TreeNode[] nodes = tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().ToArray();

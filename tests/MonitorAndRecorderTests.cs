@@ -3,7 +3,6 @@
  * monitor, through FormRemoteCtl and FormFavoritesGroup as the program joins them.
  */
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -17,17 +16,8 @@ namespace DiagAnywhereUtility.Tests
 	{
 		static FormMain StartWithGroup(Modal modal)
 		{
-			FormMain form = Ui.StartFresh(modal);
-			DataSet ds = new DataSet();
-			DataTable dt = ds.Tables.Add("Plant");
-			foreach (string c in new[] { "Name", "IP", "Pwd", "Tout", "Mac", "WolPwd" })
-				dt.Columns.Add(c);
-			dt.Rows.Add("Press", "198.51.100.11", "pw11", "2000", "00D0C9000011", "");
-			dt.Rows.Add("Oven", "198.51.100.12", "pw12", "2000", "00D0C9000012", "");
-			dt.Rows.Add("Legacy", "198.51.100.13", "pw13", "2000", "00D0C9000013", "");
-			Ui.Set(form, "m_dataSetFavorites", ds);
-			Ui.Call(form, "RefreshFavorites");
-			return form;
+			return Ui.StartWith(modal, Ui.Group("Plant", "Press 198.51.100.11 pw11 2000 00D0C9000011",
+				"Oven 198.51.100.12 pw12 2000 00D0C9000012", "Legacy 198.51.100.13 pw13 2000 00D0C9000013"));
 		}
 
 		/// <summary>Opens the group view and waits until every name is resolved.</summary>

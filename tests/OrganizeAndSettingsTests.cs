@@ -246,12 +246,7 @@ namespace DiagAnywhereUtility.Tests
 				foreach (string szItem in szItems)
 					Ui.Click(form, szItem);
 				Ui.Click(form, "menuItemDrawHighQuality");
-				DataSet ds = new DataSet();
-				DataTable dt = ds.Tables.Add("Plant");
-				foreach (string c in new[] { "Name", "IP", "Pwd", "Tout", "Mac", "WolPwd" })
-					dt.Columns.Add(c);
-				dt.Rows.Add("Press", "198.51.100.11", "x", "3000", "00D0C9000001", "");
-				Ui.Set(form, "m_dataSetFavorites", ds);
+				Ui.Set(form, "m_dataSetFavorites", Ui.Group("Plant", "Press 198.51.100.11 x 3000 00D0C9000001"));
 				Ui.Call(form, "SaveDataset", szFile);
 				Ui.Stop(form);
 

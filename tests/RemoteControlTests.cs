@@ -3,7 +3,6 @@
  * transfer, through FormMain as the program joins it.
  */
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,14 +13,6 @@ namespace DiagAnywhereUtility.Tests
 {
 	public class RemoteControlTests
 	{
-		static FormMain StartAndSearch(Modal modal)
-		{
-			FormMain form = Ui.StartFresh(modal);
-			Ui.Get<int[]>(form, "m_iTimeout")[0] = 1000;
-			Ui.Click(form, "toolStripButtonSearch");
-			return form;
-		}
-
 		static TreeNode Found(FormMain form, string szName)
 		{
 			return Ui.Get<TreeView>(form, "treeViewMain").Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text.Contains("[" + szName + "]"));
@@ -35,16 +26,8 @@ namespace DiagAnywhereUtility.Tests
 
 		static FormMain StartWithFavorites(Modal modal)
 		{
-			FormMain form = Ui.StartFresh(modal);
-			DataSet ds = new DataSet();
-			DataTable dt = ds.Tables.Add("Plant");
-			foreach (string c in new[] { "Name", "IP", "Pwd", "Tout", "Mac", "WolPwd" })
-				dt.Columns.Add(c);
-			dt.Rows.Add("Oven", "198.51.100.12", "pw12", "2000", "00D0C9000012", "");
-			dt.Rows.Add("Ghost", "no-such-host.invalid", "x", "2000", "000000000000", "");
-			Ui.Set(form, "m_dataSetFavorites", ds);
-			Ui.Call(form, "RefreshFavorites");
-			return form;
+			return Ui.StartWith(modal, Ui.Group("Plant", "Oven 198.51.100.12 pw12 2000 00D0C9000012",
+				"Ghost no-such-host.invalid x 2000 000000000000"));
 		}
 
 		static AdamRemote Control(FormMain form)
@@ -56,7 +39,7 @@ namespace DiagAnywhereUtility.Tests
 		public void FoundDeviceAsksPasswordShowsScreenAndForwardsInput()
 		{
 			using (Modal modal = new Modal()) {
-				FormMain form = StartAndSearch(modal);
+				FormMain form = Ui.StartAndSearch(modal);
 				try {
 					modal.Answer<FormPassword>(f => { Ui.Get<TextBox>(f, "textBoxPassword").Text = "pw12"; Ui.Click(f, "buttonOK"); });
 					Ui.Get<TreeView>(form, "treeViewMain").SelectedNode = Found(form, "Oven");
@@ -80,7 +63,7 @@ namespace DiagAnywhereUtility.Tests
 		public void WrongPasswordNotConnectedThenNewPasswordAndReconnect()
 		{
 			using (Modal modal = new Modal()) {
-				FormMain form = StartAndSearch(modal);
+				FormMain form = Ui.StartAndSearch(modal);
 				try {
 					modal.Answer<FormPassword>(f => { Ui.Get<TextBox>(f, "textBoxPassword").Text = "bad"; Ui.Click(f, "buttonOK"); });
 					Ui.Get<TreeView>(form, "treeViewMain").SelectedNode = Found(form, "Press");

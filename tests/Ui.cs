@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -73,6 +74,38 @@ namespace DiagAnywhereUtility.Tests
 			FormMain form = new FormMain();
 			form.Show();
 			Pump(() => modal.Done, 10000);
+			return form;
+		}
+
+		/// <summary>One favourites group; each row is "Name IP Pwd Tout Mac" (Mac may be left out).</summary>
+		public static DataSet Group(string szGroup, params string[] szRows)
+		{
+			DataSet ds = new DataSet();
+			DataTable dt = ds.Tables.Add(szGroup);
+			foreach (string c in new[] { "Name", "IP", "Pwd", "Tout", "Mac", "WolPwd" })
+				dt.Columns.Add(c);
+			foreach (string szRow in szRows) {
+				string[] f = szRow.Split(' ');
+				dt.Rows.Add(f[0], f[1], f[2], f[3], f.Length > 4 ? f[4] : "", "");
+			}
+			return ds;
+		}
+
+		/// <summary>A first-run program whose favourites are ds.</summary>
+		public static FormMain StartWith(Modal modal, DataSet ds)
+		{
+			FormMain form = StartFresh(modal);
+			Set(form, "m_dataSetFavorites", ds);
+			Call(form, "RefreshFavorites");
+			return form;
+		}
+
+		/// <summary>A first-run program after Search the LAN with a one-second timeout.</summary>
+		public static FormMain StartAndSearch(Modal modal)
+		{
+			FormMain form = StartFresh(modal);
+			Get<int[]>(form, "m_iTimeout")[0] = 1000;
+			Click(form, "toolStripButtonSearch");
 			return form;
 		}
 
