@@ -364,9 +364,13 @@ namespace DiagAnywhereUtility
 			byRequest[0] = 0x03;
 			Array.Copy(m_byMac, 0, byRequest, 1, 6);
 			byRequest[7] = (byte)m_iDhcpEnable;
-			Array.Copy(m_byIP, 0, byRequest, 8, 4);
-			Array.Copy(m_bySubnet, 0, byRequest, 12, 4);
-			Array.Copy(m_byGateway, 0, byRequest, 16, 4);
+			// With DHCP on, an address left unparseable in the dialog goes as 0.0.0.0.
+			if (m_byIP != null)
+				Array.Copy(m_byIP, 0, byRequest, 8, 4);
+			if (m_bySubnet != null)
+				Array.Copy(m_bySubnet, 0, byRequest, 12, 4);
+			if (m_byGateway != null)
+				Array.Copy(m_byGateway, 0, byRequest, 16, 4);
 			foreach (byte[] by in Exchange(byRequest, 0x03, true))
 				m_iDhcpOK = by[1];
 		}

@@ -1149,7 +1149,7 @@ namespace DiagAnywhereUtility
 						byte[] aryIPV4_J = System.Net.IPAddress.Parse(dataRowJ["IP"].ToString()).GetAddressBytes();
 						if(aryIPV4_I.Length == 4 && aryIPV4_J.Length == 4)
 						{
-							for(int i = 3; i >= 0; i--)
+							for(int i = 0; i <= 3; i++)
 							{
 								if(aryIPV4_I[i] > aryIPV4_J[i])
 								{
@@ -1186,7 +1186,7 @@ namespace DiagAnywhereUtility
 					byte[] aryIPV4_J = System.Net.IPAddress.Parse(dataRowJ["IP"].ToString()).GetAddressBytes();
 					if(aryIPV4_I.Length == 4 && aryIPV4_J.Length == 4)
 					{
-						for(int i = 3; i >= 0; i--)
+						for(int i = 0; i <= 3; i++)
 						{
 							if(aryIPV4_I[i] > aryIPV4_J[i])
 							{

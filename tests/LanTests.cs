@@ -80,8 +80,19 @@ namespace DiagAnywhereUtility.Tests
 					Ui.Click(form, "menuItemCtxNetworkSetting");
 					modal.Answer<DialogFormNetwork>(f => {
 						Assert.Equal(new byte[] { 198, 51, 100, 52 }, f.NetworkIP);
+						// With DHCP ticked the address is not needed, even when it cannot be parsed.
+						Ui.Get<TextBox>(f, "textBoxIP").Text = "300.1.1.1";
+						Ui.Get<CheckBox>(f, "checkBoxDhcp").Checked = true;
+						Ui.Click(f, "buttonOK");
+					});
+					modal.Message(DialogResult.OK);
+					// Read back as DHCP on; had the apply failed, this would answer the reopened dialog.
+					modal.Answer<DialogFormNetwork>(f => {
+						Assert.Equal(1, f.DhcpEnable);
 						Ui.Click(f, "buttonCancel");
 					});
+					Ui.Click(form, "menuItemCtxNetworkSetting");
+					Assert.Contains("Network Setting has been changed", modal.Messages[3]);
 					Ui.Click(form, "menuItemCtxNetworkSetting");
 					Assert.True(modal.Done);
 					Assert.Contains("four numbers", modal.Messages[0]);
@@ -93,7 +104,7 @@ namespace DiagAnywhereUtility.Tests
 					Ui.Pump(() => modal.Done, 5000);
 					modal.Message(DialogResult.OK);
 					Ui.Click(form, "menuItemCtxNetworkSetting");
-					Assert.Contains("must be updated", modal.Messages[3]);
+					Assert.Contains("must be updated", modal.Messages[4]);
 				} finally {
 					Ui.Stop(form);
 				}

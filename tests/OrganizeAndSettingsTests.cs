@@ -84,7 +84,7 @@ namespace DiagAnywhereUtility.Tests
 						foreach (int i in new[] { 1, 2, 3, 4 })
 							Ui.Click(f, "buttonNewDevice");
 						AssertInStep(f);
-						Assert.Equal(new[] { "198.51.100.13-[A]", "198.51.100.14-[B]", "198.51.100.12-[C]", "198.51.100.11-[D]" }, Rows(Ui.Get<DataSet>(f, "m_dataSetFavorites"), "MyGroup_0"));
+						Assert.Equal(new[] { "198.51.100.13-[A]", "10.10.100.200-[B]", "198.51.100.12-[C]", "198.51.100.11-[D]" }, Rows(Ui.Get<DataSet>(f, "m_dataSetFavorites"), "MyGroup_0"));
 
 						Select(f, "MyGroup_0", "C");
 						Ui.Click(f, "buttonUp");
@@ -93,7 +93,7 @@ namespace DiagAnywhereUtility.Tests
 						Assert.Equal(new[] { "C", "A", "B", "D" }, Node(f, "MyGroup_0", null).Nodes.Cast<TreeNode>().Select(n => n.Text.Substring(15, 1)));
 						AssertInStep(f);
 						Ui.Click(f, "buttonSortIP");
-						Assert.Equal(new[] { "D", "C", "A", "B" }, Rows(Ui.Get<DataSet>(f, "m_dataSetFavorites"), "MyGroup_0").Select(s => s.Substring(15, 1)));
+						Assert.Equal(new[] { "B", "D", "C", "A" }, Rows(Ui.Get<DataSet>(f, "m_dataSetFavorites"), "MyGroup_0").Select(s => s.Substring(15, 1)));
 						AssertInStep(f);
 						Ui.Click(f, "buttonSortName");
 						Assert.Equal(new[] { "A", "B", "C", "D" }, Rows(Ui.Get<DataSet>(f, "m_dataSetFavorites"), "MyGroup_0").Select(s => s.Substring(15, 1)));
@@ -141,7 +141,7 @@ namespace DiagAnywhereUtility.Tests
 						modal.Message(DialogResult.OK);
 					}
 					NewDevice(modal, "A", "198.51.100.13");
-					NewDevice(modal, "B", "198.51.100.14");
+					NewDevice(modal, "B", "10.10.100.200");
 					NewDevice(modal, "C", "198.51.100.12");
 					NewDevice(modal, "D", "198.51.100.11");
 					modal.Answer<DialogFormNewDevice>(f => { Ui.Get<ComboBox>(f, "comboBoxGroup").SelectedItem = "Lab"; Ui.Click(f, "buttonOK"); });

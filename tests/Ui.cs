@@ -137,6 +137,7 @@ namespace DiagAnywhereUtility.Tests
 		private bool m_bBusy;
 		private Form m_lastForm;
 		private DateTime m_dtLast;
+		private Exception m_failure;
 		public readonly List<string> Messages = new List<string>();
 
 		public Modal()
@@ -179,7 +180,14 @@ namespace DiagAnywhereUtility.Tests
 				m_bBusy = false;
 				m_lastForm = top;
 				m_dtLast = DateTime.Now;
-				m_steps.Dequeue().Value(top);
+				try {
+					m_steps.Dequeue().Value(top);
+				} catch (Exception ex) {
+					// A failed step ends the test: the form is closed and the failure rethrown at Dispose.
+					m_failure = m_failure ?? ex;
+					m_steps.Clear();
+					top.DialogResult = DialogResult.Cancel;
+				}
 			}));
 		}
 
@@ -187,6 +195,8 @@ namespace DiagAnywhereUtility.Tests
 		{
 			m_timer.Stop();
 			m_timer.Dispose();
+			if (m_failure != null)
+				throw new Exception("A modal step failed", m_failure);
 		}
 	}
 }
