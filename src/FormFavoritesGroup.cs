@@ -508,6 +508,7 @@ namespace DiagAnywhereUtility
 				// including changes made while LoadRegistry updates the controls.
 				RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Advantech\DiagAnywhere Utility");
 				rk.SetValue("AutoReconnect", m_iAutoReconnect);
+				rk.Close();
 				//-- code end --
 			}
 		}
@@ -533,6 +534,7 @@ namespace DiagAnywhereUtility
 				if( m_iArrangement < 0 || m_iArrangement > 6 )
 					m_iArrangement = 0;
 				rk.SetValue("Arrangement", m_iArrangement);
+				rk.Close();
 				//-- code end --
 			}
 		}
@@ -557,6 +559,7 @@ namespace DiagAnywhereUtility
 				if( m_iUpdateRate < 0 || m_iUpdateRate > 3 )
 					m_iUpdateRate = 0;
 				rk.SetValue("UpdateRate", m_iUpdateRate);
+				rk.Close();
 				//-- code end --
 			}
 		}
@@ -594,6 +597,7 @@ namespace DiagAnywhereUtility
 					UpdateRate = 0;
 				else
 					UpdateRate = (int)rk.GetValue("UpdateRate");
+				rk.Close();
 			}
 
 			// Setting these controls can raise their change handlers, which call the setters again

@@ -448,6 +448,12 @@ namespace DiagAnywhereUtility
 				timer1.Enabled = false;
 				m_bRunning = false;
 				buttonStart.Text = "Start";
+				// A connect still pending is dropped; Start begins again with a new socket.
+				if (m_tcpSocket != null)
+				{
+					m_tcpSocket.Close();
+					m_tcpSocket = null;
+				}
 			}
 			else
 			{
@@ -595,10 +601,10 @@ namespace DiagAnywhereUtility
 			{
 				//Wait until Timeout but m_tcpSocket is not connected.
 				m_iRetry++;
-				// Moves on once connected, or when m_iRetry * 50 reaches m_iTimeout (the fourth
-				// tick for 200). An unconnected socket still reaches step 2, which marks the row
-				// Failed.
-				if ( ((m_iRetry * 50) >= m_iTimeout) || (m_tcpSocket.Connected) )
+				// Moves on once connected, or when m_iRetry * 100 (the tick interval) reaches
+				// m_iTimeout (the second tick for 200). An unconnected socket still reaches step 2,
+				// which marks the row Failed.
+				if ( ((m_iRetry * 100) >= m_iTimeout) || (m_tcpSocket.Connected) )
 				{
 					m_iStatus = 2;
 				}

@@ -469,13 +469,13 @@ namespace DiagAnywhereUtility
 						treeViewMain.Nodes[0].Nodes.Add(tnLan);
 					}
 				}
-				// "Others" is always added last; InsertRemoteNodeNew relies on it being the final
-				// child and uses it for devices that match no adapter.
-				tnLan = new TreeNode("Others");
-				tnLan.ImageIndex = 3;
-				tnLan.SelectedImageIndex = 4;
-				treeViewMain.Nodes[0].Nodes.Add(tnLan);
 			}
+			// "Others" is always added last; InsertRemoteNodeNew relies on it being the final
+			// child and uses it for devices that match no adapter.
+			tnLan = new TreeNode("Others");
+			tnLan.ImageIndex = 3;
+			tnLan.SelectedImageIndex = 4;
+			treeViewMain.Nodes[0].Nodes.Add(tnLan);
 
 			treeViewMain.EndUpdate();
 			Cursor.Current = Cursors.Default;
@@ -677,11 +677,10 @@ namespace DiagAnywhereUtility
 		private void SaveFavorites()
 		{
 			// Offers the last file name as the default; the dirty flag clears only when the dialog
-			// is confirmed.
+			// is confirmed and SaveDataset has written the file.
 			saveFileDialogMain.FileName = LastFavorites;
 			if (saveFileDialogMain.ShowDialog() == DialogResult.OK) {
 				SaveDataset(saveFileDialogMain.FileName);
-				RefreshDataChange(false);
 			}
 		}
 
@@ -761,6 +760,11 @@ namespace DiagAnywhereUtility
 						// writes for an empty group; removing it restores the empty table.
 						if(m_dataSetFavorites.Tables[tableIndex].Rows.Count == 1 && m_dataSetFavorites.Tables[tableIndex].Rows[0]["Name"].ToString().Length == 0){
 							m_dataSetFavorites.Tables[tableIndex].Rows.RemoveAt(0);
+							// An older file's empty group gets the Mac and WolPwd columns too.
+							if (!m_dataSetFavorites.Tables[tableIndex].Columns.Contains("Mac")) {
+								m_dataSetFavorites.Tables[tableIndex].Columns.Add("Mac");
+								m_dataSetFavorites.Tables[tableIndex].Columns.Add("WolPwd");
+							}
 						}else{
 							bool bHasMac;
 							// Files without the Mac column get Mac and WolPwd columns, filled with
@@ -872,7 +876,10 @@ namespace DiagAnywhereUtility
 				saveFileDialogMain.FileName = LastFavorites;
 				if (saveFileDialogMain.ShowDialog() == DialogResult.OK) {
 					SaveDataset(saveFileDialogMain.FileName);
-					RefreshDataChange(false);
+					// A failed write keeps the dirty flag; it becomes Cancel, so the caller's
+					// action stops instead of discarding the changes.
+					if (m_bDataChanged && m_dataSetFavorites != null)
+						dlgResult = DialogResult.Cancel;
 				} else {
 					// Cancelling the save dialog becomes Cancel, so the caller's action stops
 					// instead of discarding the changes.

@@ -679,7 +679,7 @@ namespace DiagAnywhereUtility
 				EnableButtons();
 				return;
 			}
-			if(m_iCapNum < progressBar1.Maximum)
+			if(!m_bBufferDone && m_iCapNum < progressBar1.Maximum)
 			{	
 				if(adamRemote1.ConnectionAlive)
 				{
@@ -730,46 +730,54 @@ namespace DiagAnywhereUtility
 			Bitmap		m_bmp;
 			bool		bFirst = true;
 
-			// This runs on the worker thread and reads txtFilePath.Text directly. The buttons that
-			// change it are disabled while recording.
-			aviManager = new AviManager (txtFilePath.Text, false);
-			while(true)
+			try
 			{
-				lock(m_bmpQueue.SyncRoot)
+				// This runs on the worker thread and reads txtFilePath.Text directly. The buttons that
+				// change it are disabled while recording.
+				aviManager = new AviManager (txtFilePath.Text, false);
+				while(true)
 				{
-					if(m_bmpQueue.Count>0)
+					lock(m_bmpQueue.SyncRoot)
 					{
-						m_bmp = (Bitmap)m_bmpQueue.Dequeue();
-					}else
+						if(m_bmpQueue.Count>0)
+						{
+							m_bmp = (Bitmap)m_bmpQueue.Dequeue();
+						}else
+						{
+							m_bmp = null;
+						}
+					}
+					if(m_bmp!=null)
 					{
-						m_bmp = null;
+						// The first frame creates the stream at m_iRate, so later frames are expected
+						// to match its size and format.
+						if( bFirst )
+						{
+							aviStream = aviManager.AddVideoStream(true, m_iRate, m_bmp);
+							bFirst = false;
+						}else
+						{
+							aviStream.AddFrame(m_bmp);
+						}
+					}else if(m_bBufferDone)
+					{	// End AVI....
+						break;
+					}
+					Thread.Sleep(10);
+					if(m_bmp!=null)
+					{
+						// Each bitmap is disposed by this thread after it is written. The timer thread
+						// must not use it once it has been enqueued.
+						m_bmp.Dispose();
 					}
 				}
-				if(m_bmp!=null)
-				{
-					// The first frame creates the stream at m_iRate, so later frames are expected
-					// to match its size and format.
-					if( bFirst )
-					{
-						aviStream = aviManager.AddVideoStream(true, m_iRate, m_bmp);
-						bFirst = false;
-					}else
-					{
-						aviStream.AddFrame(m_bmp);
-					}
-				}else if(m_bBufferDone)
-				{	// End AVI....
-					break;
-				}
-				Thread.Sleep(10);
-				if(m_bmp!=null)
-				{
-					// Each bitmap is disposed by this thread after it is written. The timer thread
-					// must not use it once it has been enqueued.
-					m_bmp.Dispose();
-				}
+				aviManager.Close();
 			}
-			aviManager.Close();
+			catch(Exception Err)
+			{
+				// A file that cannot be created or written ends the recording with its message.
+				m_szMsg = Err.Message;
+			}
 			aviManager	= null;
 			m_bThreadDone = true;
 		}

@@ -147,6 +147,14 @@ namespace DiagAnywhereUtility.Tests
 					Assert.Contains("The Favorite has been changed", modal.Messages[0]);
 					Assert.NotNull(Ui.Get<DataSet>(form, "m_dataSetFavorites"));
 
+					// A file that cannot be written: its error is shown and the changes stay unsaved.
+					AnswerFile(modal, Path.Combine(szDir, "gone", "fav.xml"));
+					modal.Message(DialogResult.OK);
+					Ui.Click(form, "toolStripButtonSave");
+					Assert.True(modal.Done);
+					Assert.Contains("gone", modal.Messages[1]);
+					Assert.Contains(" *'", form.Text);
+
 					AnswerFile(modal, szFile);
 					Ui.Click(form, "toolStripButtonSave");
 					Assert.True(modal.Done);
@@ -220,6 +228,17 @@ namespace DiagAnywhereUtility.Tests
 				Assert.Contains("The Favorite has been changed", modal.Messages[0]);
 				Assert.Equal("Are you sure to exit?", modal.Messages[1]);
 				Assert.False(form.IsDisposed);
+				Assert.True(form.Visible);
+
+				// Yes to save into a folder that is gone: the error is shown and the window stays.
+				Ui.Get<FileDialog>(form, "saveFileDialogMain").InitialDirectory = Path.GetTempPath();
+				modal.Message(DialogResult.Yes);
+				AnswerFile(modal, Path.Combine(Path.GetTempPath(), "diagfav-" + Guid.NewGuid().ToString("N"), "fav.xml"));
+				modal.Message(DialogResult.OK);
+				Ui.Click(form, "menuItemExit");
+				Assert.True(modal.Done);
+				Assert.Contains("diagfav-", modal.Messages[3]);
+				Assert.Equal(4, modal.Messages.Count);
 				Assert.True(form.Visible);
 
 				modal.Message(DialogResult.No).Message(DialogResult.Yes);

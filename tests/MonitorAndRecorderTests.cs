@@ -134,6 +134,18 @@ namespace DiagAnywhereUtility.Tests
 					Ui.Click(remote, "btnRecord");
 					Assert.True(Wait(() => modal.Done, 15000));
 					Assert.Equal("Capture AVI file done!", modal.Messages.Last());
+
+					// The chosen folder is gone when recording starts: its error is shown and the window stays.
+					string szGone = Path.Combine(szDir, "gone");
+					Directory.CreateDirectory(szGone);
+					FormMainTests.AnswerFile(modal, Path.Combine(szGone, "lost.avi"));
+					Ui.Click(remote, "btnSaveFile");
+					Directory.Delete(szGone);
+					modal.Message(DialogResult.OK);
+					Ui.Click(remote, "btnRecord");
+					Assert.True(Wait(() => modal.Done, 15000));
+					Assert.Contains("lost.avi", modal.Messages.Last());
+					Assert.True(Ui.Get<Button>(remote, "btnRecord").Enabled);
 				} finally {
 					Ui.Stop(form);
 				}

@@ -138,10 +138,14 @@ namespace DiagAnywhereUtility.Tests
 		private Form m_lastForm;
 		private DateTime m_dtLast;
 		private Exception m_failure;
+		// Only the newest Modal answers; an outer one waits until the inner one is disposed.
+		private static Modal s_current;
+		private readonly Modal m_outer = s_current;
 		public readonly List<string> Messages = new List<string>();
 
 		public Modal()
 		{
+			s_current = this;
 			m_timer.Interval = 50;
 			m_timer.Tick += Tick;
 			m_timer.Start();
@@ -168,11 +172,16 @@ namespace DiagAnywhereUtility.Tests
 
 		private void Tick(object sender, EventArgs e)
 		{
-			if (m_bBusy || m_steps.Count == 0)
+			if (m_bBusy || s_current != this)
 				return;
 			Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
 			// A form just answered may still be closing: it is left alone for half a second.
-			if (top == null || (top == m_lastForm && DateTime.Now < m_dtLast.AddMilliseconds(500)) || !m_steps.Peek().Key(top))
+			if (top == null || (top == m_lastForm && DateTime.Now < m_dtLast.AddMilliseconds(500)))
+				return;
+			// A message box that no step expects is recorded and cancelled, so the test fails instead of hanging.
+			if (m_steps.Count == 0 && Ui.MessageText(top) != null)
+				Message(DialogResult.Cancel);
+			if (m_steps.Count == 0 || !m_steps.Peek().Key(top))
 				return;
 			// Posted rather than run here, so that a modal loop the step opens gets its own ticks.
 			m_bBusy = true;
@@ -195,6 +204,7 @@ namespace DiagAnywhereUtility.Tests
 		{
 			m_timer.Stop();
 			m_timer.Dispose();
+			s_current = m_outer;
 			if (m_failure != null)
 				throw new Exception("A modal step failed", m_failure);
 		}
