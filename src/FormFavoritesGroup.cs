@@ -95,12 +95,8 @@ namespace DiagAnywhereUtility
         private int m_iAgentPort;
         private int m_iSearchPort;
 		
-		//
-		// Method: Dispose (#1)
-		//
 		protected override void Dispose( bool disposing )
 		{
-			//-- code start --
 			if( disposing )
 			{
 				if (components != null) 
@@ -109,15 +105,10 @@ namespace DiagAnywhereUtility
 				}
 			}
 			base.Dispose( disposing );
-			//-- code end --
 		}
 
-		//
-		// Method: InitializeComponent (#2)
-		//
 		private void InitializeComponent() 
 		{
-			//-- code start --
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormFavoritesGroup));
 			this.listViewGroup = new System.Windows.Forms.ListView();
@@ -423,12 +414,8 @@ namespace DiagAnywhereUtility
 
         }
 		
-		//
-		// Method: FormFavoritesGroup (#3)
-		//
 		public FormFavoritesGroup(DataSet dataSetFavorites, string szGroupName, DateTime dtStart, int i_iTimeout, string szRegistration)
 		{
-			//-- code start --
 			InitializeComponent();
 			
 			// The group name is both the table key and the heading shown above the list.
@@ -443,12 +430,8 @@ namespace DiagAnywhereUtility
 			byte[] _aval;
 			// Only the boolean result is kept; the key bytes returned in _aval are not used here.
 			this.m_bWithKey = Crypto.IsValidKey(this.m_szRegistration, out _aval);
-			//-- code end --
 		}
 		
-		//
-		// Property: ControlPort (#1)
-		//
 		public int ControlPort
 		{
 			set
@@ -457,9 +440,6 @@ namespace DiagAnywhereUtility
 			}
 		}
 		
-		//
-		// Property: FtpPort (#2)
-		//
 		public int FtpPort
 		{
 			set
@@ -468,9 +448,6 @@ namespace DiagAnywhereUtility
 			}
 		}
 		
-		//
-		// Property: SearchPort (#3)
-		//
 		public int SearchPort
 		{
 			set
@@ -479,9 +456,6 @@ namespace DiagAnywhereUtility
 			}
 		}
 		
-		//
-		// Property: AgentPort (#4)
-		//
 		public int AgentPort
 		{
 			set
@@ -490,9 +464,6 @@ namespace DiagAnywhereUtility
 			}
 		}
 		
-		//
-		// Property: AutoReconnect (#5)
-		//
 		private int AutoReconnect
 		{
 			get
@@ -501,7 +472,6 @@ namespace DiagAnywhereUtility
 			}
 			set
 			{
-				//-- code start --
 				m_iAutoReconnect = value;
 				
 				// Every setter reopens the key for writing, so each change is saved immediately,
@@ -509,13 +479,9 @@ namespace DiagAnywhereUtility
 				RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Advantech\DiagAnywhere Utility");
 				rk.SetValue("AutoReconnect", m_iAutoReconnect);
 				rk.Close();
-				//-- code end --
 			}
 		}
 		
-		//
-		// Property: Arrangement (#6)
-		//
 		private int Arrangement
 		{
 			get
@@ -524,7 +490,6 @@ namespace DiagAnywhereUtility
 			}
 			set
 			{
-				//-- code start --
 				m_iArrangement = value;
 				
 				RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Advantech\DiagAnywhere Utility");
@@ -535,13 +500,9 @@ namespace DiagAnywhereUtility
 					m_iArrangement = 0;
 				rk.SetValue("Arrangement", m_iArrangement);
 				rk.Close();
-				//-- code end --
 			}
 		}
 		
-		//
-		// Property: UpdateRate (#7)
-		//
 		private int UpdateRate
 		{
 			get
@@ -550,7 +511,6 @@ namespace DiagAnywhereUtility
 			}
 			set
 			{
-				//-- code start --
 				m_iUpdateRate = value;
 				
 				RegistryKey rk = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Advantech\DiagAnywhere Utility");
@@ -560,16 +520,11 @@ namespace DiagAnywhereUtility
 					m_iUpdateRate = 0;
 				rk.SetValue("UpdateRate", m_iUpdateRate);
 				rk.Close();
-				//-- code end --
 			}
 		}
 
-		//
-		// Method: LoadRegistry (#4)
-		//
 		private void LoadRegistry()
 		{
-			//-- code start --
 			RegistryKey rk = Registry.LocalMachine.OpenSubKey
                 (@"SOFTWARE\Advantech\DiagAnywhere Utility");
             // With no key, the setters create it and write 0 defaults; UpdateRate is not written
@@ -606,26 +561,16 @@ namespace DiagAnywhereUtility
 			checkBoxReconnect.Checked = AutoReconnect == 1;
 			comboBoxArrange.SelectedIndex = Arrangement;
 			comboBoxUpdateRate.SelectedIndex = UpdateRate;
-			//-- code end --
 		}
 
-		//
-		// Method: FormFavoritesGroup_SizeChanged (#5)
-		//
 		private void FormFavoritesGroup_SizeChanged(object sender, EventArgs e)
 		{
-			//-- code start --
 			if( WindowState != FormWindowState.Maximized )
 				WindowState = FormWindowState.Maximized;
-			//-- code end --
 		}
 
-		//
-		// Method: FormFavoritesGroup_Load (#6)
-		//
 		private void FormFavoritesGroup_Load(object sender, EventArgs e)
 		{
-			//-- code start --
 			m_iRowTotal = m_dataSetFavorites.Tables[m_szGroupName].Rows.Count;
 			
 			// Settings are loaded before resolving starts, so the controls show the saved choices
@@ -642,25 +587,15 @@ namespace DiagAnywhereUtility
 				// form can repaint and update the progress bar between the blocking DNS lookups.
 				timer1.Enabled = true;
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: FormFavoritesGroup_FormClosing (#7)
-		//
 		private void FormFavoritesGroup_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			//-- code start --
 			timer1.Enabled = false;
-			//-- code end --
 		}
 
-		//
-		// Method: timer1_Tick (#8)
-		//
 		private void timer1_Tick(object sender, EventArgs e)
 		{
-			//-- code start --
 			timer1.Enabled = false;
 			
 			// Each tick handles exactly one row; the timer is turned off first and turned back on
@@ -753,48 +688,28 @@ namespace DiagAnywhereUtility
 				buttonWakeHighlight.Enabled = true;
 				buttonShutdown.Enabled = true;
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: checkBoxReconnect_CheckedChanged (#9)
-		//
 		private void checkBoxReconnect_CheckedChanged(object sender, EventArgs e)
 		{
-			//-- code start --
 			if( checkBoxReconnect.Checked )
 				AutoReconnect = 1;
 			else
 				AutoReconnect = 0;
-			//-- code end --
 		}
 
-		//
-		// Method: comboBoxArrange_SelectedIndexChanged (#10)
-		//
 		private void comboBoxArrange_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			//-- code start --
 			Arrangement = comboBoxArrange.SelectedIndex;
-			//-- code end --
 		}
 
-		//
-		// Method: comboBoxUpdateRate_SelectedIndexChanged
-		//
 		private void comboBoxUpdateRate_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			//-- code start --
 			UpdateRate = comboBoxUpdateRate.SelectedIndex;
-			//-- code end --
 		}
 
-		//
-		// Method: buttonScreen_Click (#11)
-		//
 		private void buttonScreen_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			int i_iCount, i;
 			int iChecked = 0;
 			// The count is taken once before the loop; this pass only counts checked items and
@@ -859,15 +774,10 @@ namespace DiagAnywhereUtility
 			formGroupMonitor.ShowDialog();
 			formGroupMonitor.Dispose();
 			formGroupMonitor = null;
-			//-- code end --
 		}
 
-		//
-		// Method: listViewGroup_ItemCheck (#12)
-		//
 		private void listViewGroup_ItemCheck(object sender, ItemCheckEventArgs e)
 		{
-			//-- code start --
 			if( e.CurrentValue == CheckState.Unchecked && listViewGroup.Items[e.Index].SubItems[3].Text == "Unknown" )
 			{
 				MessageBox.Show(
@@ -878,15 +788,10 @@ namespace DiagAnywhereUtility
 				ListViewItem item = listViewGroup.Items[e.Index];
 				BeginInvoke(new MethodInvoker(delegate { item.Checked = false; }));
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: buttonSyncAll_Click (#13)
-		//
 		private void buttonSyncAll_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			if( m_bWithKey == false )
 			{
 				MessageBox.Show(
@@ -934,15 +839,10 @@ namespace DiagAnywhereUtility
 					"No device has valid IP!",
 					"DiagAnywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: buttonSyncHighlight_Click (#14)
-		//
 		private void buttonSyncHighlight_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			ArrayList ipList = new ArrayList();
 			ArrayList timeoutList = new ArrayList();
 			int i_iCount, i;
@@ -989,15 +889,10 @@ namespace DiagAnywhereUtility
 					"No device is checked or has valid IP!",
 					"DiagAnywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: buttonHealthAll_Click (#15)
-		//
 		private void buttonHealthAll_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			if( m_bWithKey == false )
 			{
 				MessageBox.Show(
@@ -1013,15 +908,10 @@ namespace DiagAnywhereUtility
 			formHealthCheck.ShowDialog();
 			formHealthCheck.Dispose();
 			formHealthCheck = null;
-			//-- code end --
 		}
 
-		//
-		// Method: buttonHealthHighlight_Click (#16)
-		//
 		private void buttonHealthHighlight_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			if( m_bWithKey == false && listViewGroup.SelectedItems.Count > 1 )
 			{
 				MessageBox.Show(
@@ -1035,15 +925,10 @@ namespace DiagAnywhereUtility
 			formHealthCheck.ShowDialog();
 			formHealthCheck.Dispose();
 			formHealthCheck = null;
-			//-- code end --
 		}
 
-		//
-		// Method: buttonWakeHighlight_Click (#17)
-		//
 		private void buttonWakeHighlight_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			ArrayList mac = new ArrayList();
 			int i_iCount, i;
 			for( i_iCount = listViewGroup.Items.Count, i = 0; i < i_iCount; i ++ )
@@ -1085,15 +970,10 @@ namespace DiagAnywhereUtility
 					"No device is checked or has valid MAC!",
 					"DiagAnywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
-			//-- code end --
 		}
 
-		//
-		// Method: buttonShutdown_Click (#18)
-		//
 		private void buttonShutdown_Click(object sender, EventArgs e)
 		{
-			//-- code start --
 			ArrayList ipList = new ArrayList();
 			ArrayList pwdList = new ArrayList();
 			ArrayList timeoutList = new ArrayList();
@@ -1144,7 +1024,6 @@ namespace DiagAnywhereUtility
 					"No device is checked!",
 					"DiagAnywhere", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
-			//-- code end --
 		}
-	};
-};
+	}
+}
