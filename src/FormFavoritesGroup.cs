@@ -627,10 +627,10 @@ namespace DiagAnywhereUtility
 				{
 					try
 					{
-						IPHostEntry tmp_ipHostEntry = Dns.GetHostEntry(szIP);
+						IPHostEntry ipHostEntry = Dns.GetHostEntry(szIP);
 						// Takes the first address DNS returns; any lookup failure, or an empty
 						// address list, leaves an empty string, which becomes "Unknown" below.
-						szResolvedIP = tmp_ipHostEntry.AddressList[0].ToString();
+						szResolvedIP = ipHostEntry.AddressList[0].ToString();
 					}
 					catch
 					{
@@ -710,11 +710,11 @@ namespace DiagAnywhereUtility
 
 		private void buttonScreen_Click(object sender, EventArgs e)
 		{
-			int i_iCount, i;
+			int iCount, i;
 			int iChecked = 0;
 			// The count is taken once before the loop; this pass only counts checked items and
 			// does not look at their IPs.
-			for( i_iCount = listViewGroup.Items.Count, i = 0; i < i_iCount; i ++ )
+			for( iCount = listViewGroup.Items.Count, i = 0; i < iCount; i ++ )
 			{
 				if( listViewGroup.Items[i].Checked )
 					iChecked ++;
@@ -845,8 +845,8 @@ namespace DiagAnywhereUtility
 		{
 			ArrayList ipList = new ArrayList();
 			ArrayList timeoutList = new ArrayList();
-			int i_iCount, i;
-			for( i_iCount = listViewGroup.Items.Count, i = 0; i < i_iCount; i ++ )
+			int iCount, i;
+			for( iCount = listViewGroup.Items.Count, i = 0; i < iCount; i ++ )
 			{
 				// Only items that are both checked and resolved are collected; with no
 				// registration, exactly one such item is allowed.
@@ -930,8 +930,8 @@ namespace DiagAnywhereUtility
 		private void buttonWakeHighlight_Click(object sender, EventArgs e)
 		{
 			ArrayList mac = new ArrayList();
-			int i_iCount, i;
-			for( i_iCount = listViewGroup.Items.Count, i = 0; i < i_iCount; i ++ )
+			int iCount, i;
+			for( iCount = listViewGroup.Items.Count, i = 0; i < iCount; i ++ )
 			{
 				// Only checked rows whose MAC sub-item is exactly 12 characters long are used; an
 				// empty or differently formatted MAC skips the row.
@@ -977,8 +977,8 @@ namespace DiagAnywhereUtility
 			ArrayList ipList = new ArrayList();
 			ArrayList pwdList = new ArrayList();
 			ArrayList timeoutList = new ArrayList();
-			int i_iCount, i;
-			for( i_iCount = listViewGroup.Items.Count, i = 0; i < i_iCount; i ++ )
+			int iCount, i;
+			for( iCount = listViewGroup.Items.Count, i = 0; i < iCount; i ++ )
 			{
 				// Password and timeout are taken from the same row as the resolved IP, so the
 				// three lists stay aligned by index.

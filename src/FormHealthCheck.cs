@@ -567,8 +567,8 @@ namespace DiagAnywhereUtility
 
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
-			byte[]		m_byHeader = new byte[14];
-			byte[]		m_byData = new byte[35];
+			byte[]		byHeader = new byte[14];
+			byte[]		byData = new byte[35];
 			int			iLen;
 			int			iCPU;
 			int			iMemory;
@@ -626,22 +626,22 @@ namespace DiagAnywhereUtility
 				{
 					// The 14-byte request has 0x81 in byte 0 and zeros elsewhere, since the array
 					// is new on each tick.
-					m_byHeader[0] = 0x81;	//Send Header
-					m_byHeader[13] = 0x00;
-					if (SocketSend(m_byHeader, 14) && SocketRecv(m_byData, out iLen) && (iLen == 35))
+					byHeader[0] = 0x81;	//Send Header
+					byHeader[13] = 0x00;
+					if (SocketSend(byHeader, 14) && SocketRecv(byData, out iLen) && (iLen == 35))
 					{
 						// Byte 1 must be 0x01. Eight 32-bit integers in machine byte order follow
 						// at offsets 2, 6, … 30.
-						if (m_byData[1] == 0x01)
+						if (byData[1] == 0x01)
 						{
-							iCPU = BitConverter.ToInt32(m_byData, 2);
-							iMemory = BitConverter.ToInt32(m_byData, 6);
-							iCPUTemp = BitConverter.ToInt32(m_byData, 10);
-							iBoardTemp = BitConverter.ToInt32(m_byData, 14);
-							iV1 = BitConverter.ToInt32(m_byData, 18);
-							iV2 = BitConverter.ToInt32(m_byData, 22);
-							iV3 = BitConverter.ToInt32(m_byData, 26);
-							iV4 = BitConverter.ToInt32(m_byData, 30);
+							iCPU = BitConverter.ToInt32(byData, 2);
+							iMemory = BitConverter.ToInt32(byData, 6);
+							iCPUTemp = BitConverter.ToInt32(byData, 10);
+							iBoardTemp = BitConverter.ToInt32(byData, 14);
+							iV1 = BitConverter.ToInt32(byData, 18);
+							iV2 = BitConverter.ToInt32(byData, 22);
+							iV3 = BitConverter.ToInt32(byData, 26);
+							iV4 = BitConverter.ToInt32(byData, 30);
 							bSuccess = true;
 						}
 					}
@@ -671,15 +671,15 @@ namespace DiagAnywhereUtility
 					
 						// Tenths of a degree: 452 gives 45.2 'C, or 32 + 45.2 * 9 / 5 = 113.36,
 						// shown as 113.4 'F.
-						float iCPUTempC = (float)iCPUTemp / 10F;
+						float fCPUTemp = (float)iCPUTemp / 10F;
 						if (radioButtonTempC.Checked)
 						{
-							listViewGroup.Items[m_iCount].SubItems[4].Text = iCPUTempC.ToString("0.0") + " '" + "C";
+							listViewGroup.Items[m_iCount].SubItems[4].Text = fCPUTemp.ToString("0.0") + " '" + "C";
 						}
 						else
 						{
-							iCPUTempC = 32 + (((float)iCPUTemp / 10F) * 9F / 5F);
-							listViewGroup.Items[m_iCount].SubItems[4].Text = iCPUTempC.ToString("0.0") + " '" + "F";
+							fCPUTemp = 32 + (((float)iCPUTemp / 10F) * 9F / 5F);
+							listViewGroup.Items[m_iCount].SubItems[4].Text = fCPUTemp.ToString("0.0") + " '" + "F";
 						}
 					}
 					//Board TEMP.
@@ -687,15 +687,15 @@ namespace DiagAnywhereUtility
 						listViewGroup.Items[m_iCount].SubItems[5].Text = "N/A";
 					else
 					{
-						float iBoardTempC = (float)iBoardTemp / 10F;
+						float fBoardTemp = (float)iBoardTemp / 10F;
 						if (radioButtonTempC.Checked)
 						{
-							listViewGroup.Items[m_iCount].SubItems[5].Text = iBoardTempC.ToString("0.0") + " '" + "C";
+							listViewGroup.Items[m_iCount].SubItems[5].Text = fBoardTemp.ToString("0.0") + " '" + "C";
 						}
 						else
 						{
-							iBoardTempC = 32 + (((float)iBoardTemp / 10F) * 9F / 5F);
-							listViewGroup.Items[m_iCount].SubItems[5].Text = iBoardTempC.ToString("0.0") + " '" + "F";
+							fBoardTemp = 32 + (((float)iBoardTemp / 10F) * 9F / 5F);
+							listViewGroup.Items[m_iCount].SubItems[5].Text = fBoardTemp.ToString("0.0") + " '" + "F";
 						}
 					}
 					//Voltages

@@ -441,12 +441,12 @@ namespace DiagAnywhereUtility
 			for (i = 0; i < lstDeviceCount; ++i)
 			{
 				string strIP;
-				byte[] macIP;
+				byte[] ip;
 				AdamInformation adamInfo = (AdamInformation)m_lstRemoteDevice[i];
-				macIP = adamInfo.IP;
+				ip = adamInfo.IP;
 				// Casting each byte to int makes the octets print in decimal.
 				strIP = string.Format( "{0}.{1}.{2}.{3}",
-					(int)macIP[0], (int)macIP[1], (int)macIP[2], (int)macIP[3]);
+					(int)ip[0], (int)ip[1], (int)ip[2], (int)ip[3]);
 
 				listBoxDevices.Items.Add(strIP + "-[" + adamInfo.DeviceName + "]");
 
@@ -1238,22 +1238,22 @@ namespace DiagAnywhereUtility
 			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Clone();
 			tempTable = m_dataSetFavorites.Tables[groupName].Copy();
 
-			ArrayList GlbDatasetList = new ArrayList();
+			ArrayList rowList = new ArrayList();
 			foreach(DataRow dataRow in tempTable.Rows)
 			{
-				GlbDatasetList.Add(dataRow);
+				rowList.Add(dataRow);
 			}
 
 			//Name is equal and sort by ip.
 			DatasetNameComparer datasetNameComparer = new DatasetNameComparer();
-			GlbDatasetList.Sort(datasetNameComparer);
+			rowList.Sort(datasetNameComparer);
 
 			m_dataSetFavorites.Tables[groupName].Clear();
 			treeViewFavorites.BeginUpdate();
 			groupTreeNode.Nodes.Clear();
-			for (i=0; i < GlbDatasetList.Count; i++)
+			for (i=0; i < rowList.Count; i++)
 			{
-				DataRow datarow = (DataRow)GlbDatasetList[i];
+				DataRow datarow = (DataRow)rowList[i];
 				m_dataSetFavorites.Tables[groupName].Rows.Add(datarow.ItemArray);
 				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", 8, 9);
 				groupTreeNode.Nodes.Add(deviceTreeNode);
@@ -1295,22 +1295,22 @@ namespace DiagAnywhereUtility
 			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Clone();
 			tempTable = m_dataSetFavorites.Tables[groupName].Copy();
 
-			ArrayList GlbDatasetList = new ArrayList();
+			ArrayList rowList = new ArrayList();
 			foreach(DataRow dataRow in tempTable.Rows)
 			{
-				GlbDatasetList.Add(dataRow);
+				rowList.Add(dataRow);
 			}
 
 			DatasetIPComparer datasetIPComparer = new DatasetIPComparer();
-			GlbDatasetList.Sort(datasetIPComparer);
+			rowList.Sort(datasetIPComparer);
 
 
 			m_dataSetFavorites.Tables[groupName].Clear();
 			treeViewFavorites.BeginUpdate();
 			groupTreeNode.Nodes.Clear();
-			for (i=0; i < GlbDatasetList.Count; i++)
+			for (i=0; i < rowList.Count; i++)
 			{
-				DataRow datarow = (DataRow)GlbDatasetList[i];
+				DataRow datarow = (DataRow)rowList[i];
 				m_dataSetFavorites.Tables[groupName].Rows.Add(datarow.ItemArray);
 				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", 8, 9);
 				groupTreeNode.Nodes.Add(deviceTreeNode);

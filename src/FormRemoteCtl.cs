@@ -42,7 +42,7 @@ namespace DiagAnywhereUtility
 		private System.Collections.Queue m_bmpQueue;
 		private Thread	m_AviThread; 
 		private System.Drawing.Bitmap	m_bmp;
-		private double lngTotalSpace, lngFreeSpace;
+		private double m_dblTotalSpace, m_dblFreeSpace;
 		private	int	m_iCapNum, m_iRate, m_iDuration;
 		private bool m_bBufferDone;
 		private bool m_bThreadDone;
@@ -630,11 +630,11 @@ namespace DiagAnywhereUtility
 			try
 			{
 				DriveInfoSystem di = DriveInfo.GetInfo(strDrive);
-				lngFreeSpace = Convert.ToDouble(di.Available);
-				lngTotalSpace = Convert.ToDouble(di.Total);
+				m_dblFreeSpace = Convert.ToDouble(di.Available);
+				m_dblTotalSpace = Convert.ToDouble(di.Total);
 				double	dblFree, dblTotal;
-				dblFree = lngFreeSpace / 1024 / 1024;
-				dblTotal = lngTotalSpace / 1024 / 1024;
+				dblFree = m_dblFreeSpace / 1024 / 1024;
+				dblTotal = m_dblTotalSpace / 1024 / 1024;
 				labelResidual.Text = strDrive + "Residual Capacity is   :  " + 
 					dblFree.ToString("0.0") + " Mb(free) / " + dblTotal.ToString("0.0") + " Mb(total)";
 				panelAvi.Enabled = true;
@@ -727,7 +727,7 @@ namespace DiagAnywhereUtility
 		{
 			AviManager	aviManager;
 			VideoStream	aviStream = null;
-			Bitmap		m_bmp;
+			Bitmap		bmp;
 			bool		bFirst = true;
 
 			try
@@ -741,34 +741,34 @@ namespace DiagAnywhereUtility
 					{
 						if(m_bmpQueue.Count>0)
 						{
-							m_bmp = (Bitmap)m_bmpQueue.Dequeue();
+							bmp = (Bitmap)m_bmpQueue.Dequeue();
 						}else
 						{
-							m_bmp = null;
+							bmp = null;
 						}
 					}
-					if(m_bmp!=null)
+					if(bmp!=null)
 					{
 						// The first frame creates the stream at m_iRate, so later frames are expected
 						// to match its size and format.
 						if( bFirst )
 						{
-							aviStream = aviManager.AddVideoStream(true, m_iRate, m_bmp);
+							aviStream = aviManager.AddVideoStream(true, m_iRate, bmp);
 							bFirst = false;
 						}else
 						{
-							aviStream.AddFrame(m_bmp);
+							aviStream.AddFrame(bmp);
 						}
 					}else if(m_bBufferDone)
 					{	// End AVI....
 						break;
 					}
 					Thread.Sleep(10);
-					if(m_bmp!=null)
+					if(bmp!=null)
 					{
 						// Each bitmap is disposed by this thread after it is written. The timer thread
 						// must not use it once it has been enqueued.
-						m_bmp.Dispose();
+						bmp.Dispose();
 					}
 				}
 				aviManager.Close();
@@ -784,45 +784,45 @@ namespace DiagAnywhereUtility
 
 		private bool CheckFileLen()
 		{
-			FileInfo m_File = new FileInfo(txtFilePath.Text);
-			if( m_File.Exists )
+			FileInfo fileInfo = new FileInfo(txtFilePath.Text);
+			if( fileInfo.Exists )
 			{
 				// Stops when the file would leave less than 10485760 bytes (10 MB) of the free
 				// space. Free space is measured when the form loads or a file is chosen, and it is
 				// not re-read during recording.
-				if(m_File.Length > (lngFreeSpace - 10485760))
+				if(fileInfo.Length > (m_dblFreeSpace - 10485760))
 				{
 					return false;
 				}
-				RefreshFileLen(m_File.Length);
+				RefreshFileLen(fileInfo.Length);
 			}
 			return true;
 		}
-		private void RefreshFileLen(long m_FileLen)
+		private void RefreshFileLen(long lFileLen)
 		{
 			double	dblLen;
 			// Each branch scales by powers of 1024. For example, 1536 bytes shows "1.5 KB" and
 			// 3145728 shows "3.0 MB".
-			if(m_FileLen < 1024)
+			if(lFileLen < 1024)
 			{
-				dblLen	= m_FileLen;
+				dblLen	= lFileLen;
 				labelFileLen.Text = dblLen.ToString("0.0") + " Bytes";
-			}else if(m_FileLen < 1048576)
+			}else if(lFileLen < 1048576)
 			{
-				dblLen	= m_FileLen / 1024.0;
+				dblLen	= lFileLen / 1024.0;
 				labelFileLen.Text = dblLen.ToString("0.0") + " KB";
-			}else if(m_FileLen < 1073741824)
+			}else if(lFileLen < 1073741824)
 			{
-				dblLen	= m_FileLen;
+				dblLen	= lFileLen;
 				dblLen	= dblLen / 1024 / 1024;
 				labelFileLen.Text = dblLen.ToString("0.0") + " MB";
-			}else if(m_FileLen < 1099511627776)
+			}else if(lFileLen < 1099511627776)
 			{
-				dblLen	= m_FileLen / 1024.0 / 1024 / 1024;
+				dblLen	= lFileLen / 1024.0 / 1024 / 1024;
 				labelFileLen.Text = dblLen.ToString("0.0") + " GB";
-			}else if(m_FileLen < 1125899906842624)
+			}else if(lFileLen < 1125899906842624)
 			{
-				dblLen	= m_FileLen / 1024.0 / 1024 / 1024 / 1024;
+				dblLen	= lFileLen / 1024.0 / 1024 / 1024 / 1024;
 				labelFileLen.Text = dblLen.ToString("0.0") + " TB";
 			}
 			// Forces the label to repaint right away, because it is updated from the busy capture
