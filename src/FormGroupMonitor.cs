@@ -352,8 +352,7 @@ namespace DiagAnywhereUtility
         if (m_iAction == 0)
         {
           timer2.Interval = 50;
-          Size cl = ClientSize;
-          int endX = (cl.Width - m_iWidth) / 2;
+          int endX = (ClientSize.Width - m_iWidth) / 2;
           int endY = (ClientSize.Height - m_iHeight) / 2;
           // Integer division can leave the frames short of the target, so the last entry of each
           // path is set to the exact end point. For example, a 10-pixel distance gives steps of 10

@@ -671,14 +671,14 @@ namespace DiagAnywhereUtility
 					
 						// Tenths of a degree: 452 gives 45.2 'C, or 32 + 45.2 * 9 / 5 = 113.36,
 						// shown as 113.4 'F.
-						float fCPUTemp = (float)iCPUTemp / 10F;
+						float fCPUTemp = iCPUTemp / 10F;
 						if (radioButtonTempC.Checked)
 						{
 							listViewGroup.Items[m_iCount].SubItems[4].Text = fCPUTemp.ToString("0.0") + " '" + "C";
 						}
 						else
 						{
-							fCPUTemp = 32 + (((float)iCPUTemp / 10F) * 9F / 5F);
+							fCPUTemp = 32 + ((iCPUTemp / 10F) * 9F / 5F);
 							listViewGroup.Items[m_iCount].SubItems[4].Text = fCPUTemp.ToString("0.0") + " '" + "F";
 						}
 					}
@@ -687,14 +687,14 @@ namespace DiagAnywhereUtility
 						listViewGroup.Items[m_iCount].SubItems[5].Text = "N/A";
 					else
 					{
-						float fBoardTemp = (float)iBoardTemp / 10F;
+						float fBoardTemp = iBoardTemp / 10F;
 						if (radioButtonTempC.Checked)
 						{
 							listViewGroup.Items[m_iCount].SubItems[5].Text = fBoardTemp.ToString("0.0") + " '" + "C";
 						}
 						else
 						{
-							fBoardTemp = 32 + (((float)iBoardTemp / 10F) * 9F / 5F);
+							fBoardTemp = 32 + ((iBoardTemp / 10F) * 9F / 5F);
 							listViewGroup.Items[m_iCount].SubItems[5].Text = fBoardTemp.ToString("0.0") + " '" + "F";
 						}
 					}
@@ -704,10 +704,10 @@ namespace DiagAnywhereUtility
 					else
 					{
 						// Hundredths of a volt, so 330 shows as 3.30; only iV1 is tested for -1.
-						float fV1 = (float)iV1 / 100F;
-						float fV2 = (float)iV2 / 100F;
-						float fV3 = (float)iV3 / 100F;
-						float fV4 = (float)iV4 / 100F;
+						float fV1 = iV1 / 100F;
+						float fV2 = iV2 / 100F;
+						float fV3 = iV3 / 100F;
+						float fV4 = iV4 / 100F;
 						listViewGroup.Items[m_iCount].SubItems[6].Text = fV1.ToString("0.00") + " / " + fV2.ToString("0.00") + " / " + fV3.ToString("0.00") + " / " + fV4.ToString("0.00") + " V";
 					}
 					//Status

@@ -444,9 +444,8 @@ namespace DiagAnywhereUtility
 				byte[] ip;
 				AdamInformation adamInfo = (AdamInformation)m_lstRemoteDevice[i];
 				ip = adamInfo.IP;
-				// Casting each byte to int makes the octets print in decimal.
 				strIP = string.Format( "{0}.{1}.{2}.{3}",
-					(int)ip[0], (int)ip[1], (int)ip[2], (int)ip[3]);
+					ip[0], ip[1], ip[2], ip[3]);
 
 				listBoxDevices.Items.Add(strIP + "-[" + adamInfo.DeviceName + "]");
 
@@ -780,7 +779,7 @@ namespace DiagAnywhereUtility
 
 			int rowIndex;
 
-			int nStatus;
+			DialogResult nStatus;
 			int nTableIndex;
 			int nNewTableIndex;
 			TreeNode deviceTreeNode;
@@ -806,8 +805,8 @@ namespace DiagAnywhereUtility
 				false, false, 
 				"", rowIndex, groupName, deviceName, ipHostName, password, timeout, 
 				mac);
-			nStatus = (int)dlgNewDevice.ShowDialog();
-			if ( nStatus == (int)DialogResult.OK )
+			nStatus = dlgNewDevice.ShowDialog();
+			if ( nStatus == DialogResult.OK )
 			{
 				newGroupName = dlgNewDevice.GroupName;
 				deviceName = dlgNewDevice.DeviceName;
@@ -1235,8 +1234,7 @@ namespace DiagAnywhereUtility
 			}
 
 			groupName = groupTreeNode.Text;
-			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Clone();
-			tempTable = m_dataSetFavorites.Tables[groupName].Copy();
+			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Copy();
 
 			ArrayList rowList = new ArrayList();
 			foreach(DataRow dataRow in tempTable.Rows)
@@ -1292,8 +1290,7 @@ namespace DiagAnywhereUtility
 			}
 
 			groupName = groupTreeNode.Text;
-			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Clone();
-			tempTable = m_dataSetFavorites.Tables[groupName].Copy();
+			DataTable tempTable = m_dataSetFavorites.Tables[groupName].Copy();
 
 			ArrayList rowList = new ArrayList();
 			foreach(DataRow dataRow in tempTable.Rows)
@@ -1391,7 +1388,7 @@ namespace DiagAnywhereUtility
 				adamInfo = (AdamInformation)m_lstRemoteDevice[i];
 				deviceName = adamInfo.DeviceName;
 				byte[] ip = adamInfo.IP;
-				ipHostName = string.Format("{0}.{1}.{2}.{3}", (int)ip[0], (int)ip[1], (int)ip[2], (int)ip[3]);
+				ipHostName = string.Format("{0}.{1}.{2}.{3}", ip[0], ip[1], ip[2], ip[3]);
 				password = adamInfo.Password;
 
 				currentStatus = string.Format(" {0}/{1}", n + 1, listBoxDevices.SelectedIndices.Count);

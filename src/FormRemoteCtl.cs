@@ -605,7 +605,7 @@ namespace DiagAnywhereUtility
 			m_bBufferDone = false;
 			m_szMsg = "OK";
 			// Rate is 1 or 2, so the tick interval is 1000 ms or 500 ms.
-			timer1.Interval	= Convert.ToInt32(1000 / m_iRate);
+			timer1.Interval	= 1000 / m_iRate;
 			timer1.Enabled = true;//start to read AVI
 			StartAviRecord();
 		}
