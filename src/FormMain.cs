@@ -465,7 +465,7 @@ namespace DiagAnywhereUtility
 						if (m_szAdapters.Length > 0)
 							m_szAdapters += ";  ";
 						m_szAdapters += szIPv4s[i];
-						tnLan = new TreeNode(szIPv4s[i], 1, 2);
+						tnLan = new TreeNode(szIPv4s[i], (int)TreeIconIndex.LAN_NORMAL_IDX, (int)TreeIconIndex.LAN_SELECT_IDX);
 						treeViewMain.Nodes[0].Nodes.Add(tnLan);
 					}
 				}
@@ -473,8 +473,8 @@ namespace DiagAnywhereUtility
 			// "Others" is always added last; InsertRemoteNodeNew relies on it being the final
 			// child and uses it for devices that match no adapter.
 			tnLan = new TreeNode("Others");
-			tnLan.ImageIndex = 3;
-			tnLan.SelectedImageIndex = 4;
+			tnLan.ImageIndex = (int)TreeIconIndex.OTHER_NORMAL_IDX;
+			tnLan.SelectedImageIndex = (int)TreeIconIndex.OTHER_SELECT_IDX;
 			treeViewMain.Nodes[0].Nodes.Add(tnLan);
 
 			treeViewMain.EndUpdate();
@@ -521,8 +521,8 @@ namespace DiagAnywhereUtility
 			}
 			tnSub = tnLan.Nodes[i];
 			tnDevice = new TreeNode(szIP + @"-[" + adamObject.DeviceName + "]");
-			tnDevice.ImageIndex = 8;
-			tnDevice.SelectedImageIndex = 9;
+			tnDevice.ImageIndex = (int)TreeIconIndex.DEVICE_NORMAL_IDX;
+			tnDevice.SelectedImageIndex = (int)TreeIconIndex.DEVICE_SELECT_IDX;
 			tnDevice.Tag = i_iIndex;
 			tnSub.Nodes.Add(tnDevice);
 			tnSub.Expand();
@@ -594,7 +594,7 @@ namespace DiagAnywhereUtility
 			for(i=0; i<m_lstRemoteDevice.Count; i++){
 				adamObject = (AdamInformation)m_lstRemoteDevice[i];
 				szIP = string.Format("{0}.{1}.{2}.{3}", adamObject.IP[0], adamObject.IP[1], adamObject.IP[2], adamObject.IP[3]);
-				arrTreeNodes[adamObject.HostIdleTime][iIndex[adamObject.HostIdleTime]] = new TreeNode(szIP + @"-[" + adamObject.DeviceName + "]", 8, 9);
+				arrTreeNodes[adamObject.HostIdleTime][iIndex[adamObject.HostIdleTime]] = new TreeNode(szIP + @"-[" + adamObject.DeviceName + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 				// Tag holds the index into m_lstRemoteDevice, which AfterSelect, reconnect and
 				// network-setting handlers use to get the device back.
 				arrTreeNodes[adamObject.HostIdleTime][iIndex[adamObject.HostIdleTime]].Tag = i;
@@ -902,7 +902,7 @@ namespace DiagAnywhereUtility
 				try{
 					for(int tableIndex = 0; tableIndex < m_dataSetFavorites.Tables.Count; tableIndex++){
 						//Insert a group of favorites nodes into the Tree View
-						TreeNode tnFavorite = new TreeNode(m_dataSetFavorites.Tables[tableIndex].TableName, 6, 7);
+						TreeNode tnFavorite = new TreeNode(m_dataSetFavorites.Tables[tableIndex].TableName, (int)TreeIconIndex.GROUP_NORMAL_IDX, (int)TreeIconIndex.GROUP_SELECT_IDX);
 						// Group node Tag is the table index; device node Tag is the row index, and
 						// AfterSelect finds the row by the parent's text (the table name) plus
 						// that Tag.
@@ -911,7 +911,7 @@ namespace DiagAnywhereUtility
 						for(int rowIndex = 0, rowCount = m_dataSetFavorites.Tables[tableIndex].Rows.Count; rowIndex < rowCount; rowIndex++){
 							//Insert device nodes into the Tree View
 							string szItem = m_dataSetFavorites.Tables[tableIndex].Rows[rowIndex]["IP"]+ @"-[" + m_dataSetFavorites.Tables[tableIndex].Rows[rowIndex]["Name"] +"]";
-							TreeNode tnDevice = new TreeNode( szItem, 8, 9);
+							TreeNode tnDevice = new TreeNode( szItem, (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 							tnDevice.Tag = rowIndex;
 							treeViewMain.Nodes[1].Nodes[tableIndex].Nodes.Add(tnDevice);
 						}
@@ -1156,7 +1156,7 @@ namespace DiagAnywhereUtility
 			ReleaseAllFormResource();
 			// A parent with image 1 or 3 marks a found device, whose Tag indexes
 			// m_lstRemoteDevice; any other parent is a favourites group.
-			if (tn.Parent.ImageIndex == 1 || tn.Parent.ImageIndex == 3) {
+			if (tn.Parent.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || tn.Parent.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 				int nDevIndex = Convert.ToInt32(tn.Tag);
 				m_adamObject = (AdamInformation) m_lstRemoteDevice[nDevIndex];
 				string szIP = string.Format("{0}.{1}.{2}.{3}", m_adamObject.IP[0], m_adamObject.IP[1],
@@ -1180,7 +1180,7 @@ namespace DiagAnywhereUtility
 		{
 			TreeNode tn = treeViewMain.SelectedNode;
 			ReleaseAllFormResource();
-			if (tn.Parent.ImageIndex == 1 || tn.Parent.ImageIndex == 3) {
+			if (tn.Parent.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || tn.Parent.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 				int nDevIndex = Convert.ToInt32(tn.Tag);
 				m_adamObject = (AdamInformation) m_lstRemoteDevice[nDevIndex];
 				string szIP = string.Format("{0}.{1}.{2}.{3}", m_adamObject.IP[0], m_adamObject.IP[1],
@@ -1220,12 +1220,12 @@ namespace DiagAnywhereUtility
 			if (treeViewMain.SelectedNode != null) {
 				// Only the LAN root and adapter or Others nodes get a TCP/IP form; the flag is
 				// true only for the LAN root.
-				if (treeViewMain.SelectedNode.ImageIndex == 0) {
+				if (treeViewMain.SelectedNode.ImageIndex == (int)TreeIconIndex.DEVLAN_NORMAL_IDX) {
 					ReleaseAllFormResource();
 					m_frmTCPIP = new FormTCPIP(m_szAdapters, ref m_iTimeout, ref m_szAgent, true);
 					m_frmTCPIP.MdiParent = this;
 					m_frmTCPIP.Show();
-				} else if (treeViewMain.SelectedNode.ImageIndex == 1 || treeViewMain.SelectedNode.ImageIndex == 3) {
+				} else if (treeViewMain.SelectedNode.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || treeViewMain.SelectedNode.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 					ReleaseAllFormResource();
 					m_frmTCPIP = new FormTCPIP(m_szAdapters, ref m_iTimeout, ref m_szAgent, false);
 					m_frmTCPIP.MdiParent = this;
@@ -1240,18 +1240,18 @@ namespace DiagAnywhereUtility
 			menuItemCtxNetworkSetting.Enabled = false;
 			// Dispatches on the node kind given by ImageIndex. Any earlier child form is closed
 			// first, and Network Setting is re-enabled only for found devices.
-			if (e.Node.ImageIndex == 0) {
+			if (e.Node.ImageIndex == (int)TreeIconIndex.DEVLAN_NORMAL_IDX) {
 				m_frmTCPIP = new FormTCPIP(m_szAdapters, ref m_iTimeout, ref m_szAgent, true);
 				m_frmTCPIP.MdiParent = this;
 				m_frmTCPIP.Show();
-			} else if (e.Node.ImageIndex == 1 || e.Node.ImageIndex == 3) {
+			} else if (e.Node.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || e.Node.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 				m_frmTCPIP = new FormTCPIP(m_szAdapters, ref m_iTimeout, ref m_szAgent, false);
 				m_frmTCPIP.MdiParent = this;
 				m_frmTCPIP.Show();
-			} else if (e.Node.ImageIndex == 8) {
+			} else if (e.Node.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX) {
 				// Found devices use the list entry and the scan timeout; favourite devices are
 				// read from their group table by row index.
-				if (e.Node.Parent.ImageIndex == 1 || e.Node.Parent.ImageIndex == 3) {
+				if (e.Node.Parent.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || e.Node.Parent.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 					int nDevIndex = Convert.ToInt32(e.Node.Tag);
 					m_adamObject = (AdamInformation) m_lstRemoteDevice[nDevIndex];
 					string szIP = string.Format("{0}.{1}.{2}.{3}", m_adamObject.IP[0], m_adamObject.IP[1],
@@ -1268,9 +1268,9 @@ namespace DiagAnywhereUtility
 					int nTimeout = Convert.ToInt32(m_dataSetFavorites.Tables[szTableName].Rows[nDevIndex]["Tout"].ToString());
 					ShowSingleDevice(szTitle, szIP, szPassword, nTimeout);
 				}
-			} else if (e.Node.ImageIndex == 5) { //Favorites root, No action.
+			} else if (e.Node.ImageIndex == (int)TreeIconIndex.FAVOR_NORMAL_IDX) { //Favorites root, No action.
 				;
-			} else if (e.Node.ImageIndex == 6) { //Favorites group: Show all devices for the selected group.
+			} else if (e.Node.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX) { //Favorites group: Show all devices for the selected group.
 				ShowFavoritesGroup(e.Node.Text);
 			}
 		}
@@ -1282,18 +1282,18 @@ namespace DiagAnywhereUtility
 				// A right click does not change the TreeView selection, so a menu appears only
 				// when the clicked node is already selected.
 				if (tn != null && tn.Equals(treeViewMain.SelectedNode)) {
-					if (tn.ImageIndex == 0 || tn.ImageIndex == 1 || tn.ImageIndex == 3) { // LAN and Refresh LAN
+					if (tn.ImageIndex == (int)TreeIconIndex.DEVLAN_NORMAL_IDX || tn.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || tn.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) { // LAN and Refresh LAN
 						contextMenuStripLan.Show(treeViewMain, e.Location);
-					} else if (tn.ImageIndex == 5 || tn.ImageIndex == 6) {
+					} else if (tn.ImageIndex == (int)TreeIconIndex.FAVOR_NORMAL_IDX || tn.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX) {
 						contextMenuStripFavorites.Show(treeViewMain, e.Location);
-					} else if (tn.ImageIndex == 8) {
+					} else if (tn.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX) {
 						// The device menu is shown only when no remote session is open or the open
 						// one has lost its connection.
 						if ((m_frmSingle == null) || 
 							(m_frmSingle != null && !m_frmSingle.ConnectionAlive)) {
 							// Reconnect by new password is offered only for devices under an
 							// adapter node, not under Others or a favourites group.
-							if (tn.Parent.ImageIndex == 1) {
+							if (tn.Parent.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX) {
 								menuItemCtxReconNewPwd.Enabled = true;
 							} else {
 								menuItemCtxReconNewPwd.Enabled = false;
@@ -1333,7 +1333,7 @@ namespace DiagAnywhereUtility
 		private void menuItemCtxNetworkSetting_Click(object sender, System.EventArgs e)
 		{
 			TreeNode tn = treeViewMain.SelectedNode;
-			if (tn.Parent.ImageIndex == 1 || tn.Parent.ImageIndex == 3) {
+			if (tn.Parent.ImageIndex == (int)TreeIconIndex.LAN_NORMAL_IDX || tn.Parent.ImageIndex == (int)TreeIconIndex.OTHER_NORMAL_IDX) {
 				int nDevIndex = Convert.ToInt32(tn.Tag);
 				m_adamObject = (AdamInformation) m_lstRemoteDevice[nDevIndex];
 				// Network setting needs HardwareType 2 or higher; lower values only get the

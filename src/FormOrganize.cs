@@ -363,7 +363,7 @@ namespace DiagAnywhereUtility
 		/// </summary>
 		private void RefreshButtons(TreeNode node)
 		{
-			if (node.ImageIndex == 6)
+			if (node.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				buttonNewDevice.Enabled = true;
 				buttonModify.Enabled = true;
@@ -381,7 +381,7 @@ namespace DiagAnywhereUtility
 					buttonSortIP.Enabled = false;
 				}
 			}
-			else if (node.ImageIndex == 8)
+			else if (node.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX)
 			{
 				buttonNewDevice.Enabled = true;
 				buttonModify.Enabled = true;
@@ -475,14 +475,14 @@ namespace DiagAnywhereUtility
 					tableCount = m_dataSetFavorites.Tables.Count;
 					for (i = 0; i < tableCount; i++)
 					{
-						groupNode = new TreeNode(m_dataSetFavorites.Tables[i].TableName, 6, 7);
+						groupNode = new TreeNode(m_dataSetFavorites.Tables[i].TableName, (int)TreeIconIndex.GROUP_NORMAL_IDX, (int)TreeIconIndex.GROUP_SELECT_IDX);
 						groupNode.Tag = i;
 						treeViewFavorites.Nodes[0].Nodes.Add(groupNode);
 
 						rowCount = m_dataSetFavorites.Tables[i].Rows.Count;
 						for (j = 0; j < rowCount; j++)
 						{
-							deviceNode = new TreeNode(m_dataSetFavorites.Tables[i].Rows[j]["IP"] + "-[" + m_dataSetFavorites.Tables[i].Rows[j]["Name"] + "]", 8, 9);
+							deviceNode = new TreeNode(m_dataSetFavorites.Tables[i].Rows[j]["IP"] + "-[" + m_dataSetFavorites.Tables[i].Rows[j]["Name"] + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 							deviceNode.Tag = j;
 							treeViewFavorites.Nodes[0].Nodes[i].Nodes.Add(deviceNode);
 						}
@@ -618,7 +618,7 @@ namespace DiagAnywhereUtility
 				m_dataSetFavorites.Tables.Add(newDataTable);
 
 				TreeNode groupNode = new TreeNode(
-					groupName, 6, 7);
+					groupName, (int)TreeIconIndex.GROUP_NORMAL_IDX, (int)TreeIconIndex.GROUP_SELECT_IDX);
 
 				treeViewFavorites.BeginUpdate();
 				// The new group goes at the end of both the tables and the root's children, which
@@ -659,11 +659,11 @@ namespace DiagAnywhereUtility
 			string wolpwd = "";
 
 
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode;
 			}
-			else if (treeViewFavorites.SelectedNode.ImageIndex == 8)
+			else if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode.Parent;
 			}
@@ -717,7 +717,7 @@ namespace DiagAnywhereUtility
 				m_dataSetFavorites.Tables[groupName].Rows.Add(newRow);
 
 				deviceNode = new TreeNode(
-					ipHostName + "-[" + deviceName + "]", 8, 9);
+					ipHostName + "-[" + deviceName + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 				i = m_dataSetFavorites.Tables.IndexOf(groupName);
 				treeViewFavorites.BeginUpdate();
 				treeViewFavorites.Nodes[0].Nodes[i].Nodes.Add(deviceNode);
@@ -864,7 +864,7 @@ namespace DiagAnywhereUtility
 					// The moved device is appended, so it becomes the last row and the last child
 					// of the new group.
 					deviceTreeNode = new TreeNode(
-						ipHostName + "-[" + deviceName + "]", 8, 9);
+						ipHostName + "-[" + deviceName + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 					nTableIndex = m_dataSetFavorites.Tables.IndexOf(groupName);
 					nNewTableIndex = m_dataSetFavorites.Tables.IndexOf(newGroupName);
 
@@ -889,7 +889,7 @@ namespace DiagAnywhereUtility
 		/// </summary>
 		private void buttonModify_Click(object sender, System.EventArgs e)
 		{
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				ModifyGroup();
 			}
@@ -998,7 +998,7 @@ namespace DiagAnywhereUtility
 		/// </summary>
 		private void buttonDelete_Click(object sender, System.EventArgs e)
 		{
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				DeleteGroup();
 				AdjustAddButton();
@@ -1051,7 +1051,7 @@ namespace DiagAnywhereUtility
 			m_dataSetFavorites.Tables[nTableIndex].Rows.RemoveAt(rowIndex + 1);
 
 			movedDeviceTreeNode = new TreeNode(
-				deviceTreeNode.Text, 8, 9);
+				deviceTreeNode.Text, (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 
 			treeViewFavorites.BeginUpdate();
 
@@ -1110,7 +1110,7 @@ namespace DiagAnywhereUtility
 			m_dataSetFavorites.Tables[nTableIndex].Rows.RemoveAt(rowIndex);
 
 			movedDeviceTreeNode = new TreeNode(
-				deviceTreeNode.Text, 8, 9);
+				deviceTreeNode.Text, (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 
 			treeViewFavorites.BeginUpdate();
 
@@ -1220,11 +1220,11 @@ namespace DiagAnywhereUtility
 			TreeNode groupTreeNode;
 
 
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode;
 			}
-			else if (treeViewFavorites.SelectedNode.ImageIndex == 8)
+			else if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode.Parent;
 			}
@@ -1253,7 +1253,7 @@ namespace DiagAnywhereUtility
 			{
 				DataRow datarow = (DataRow)rowList[i];
 				m_dataSetFavorites.Tables[groupName].Rows.Add(datarow.ItemArray);
-				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", 8, 9);
+				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 				groupTreeNode.Nodes.Add(deviceTreeNode);
 			}
 			groupTreeNode.Expand();
@@ -1276,11 +1276,11 @@ namespace DiagAnywhereUtility
 			TreeNode groupTreeNode;
 
 
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode;
 			}
-			else if (treeViewFavorites.SelectedNode.ImageIndex == 8)
+			else if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode.Parent;
 			}
@@ -1309,7 +1309,7 @@ namespace DiagAnywhereUtility
 			{
 				DataRow datarow = (DataRow)rowList[i];
 				m_dataSetFavorites.Tables[groupName].Rows.Add(datarow.ItemArray);
-				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", 8, 9);
+				TreeNode deviceTreeNode = new TreeNode(datarow["IP"] + "-[" + datarow["Name"] + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 				groupTreeNode.Nodes.Add(deviceTreeNode);
 			}
 			groupTreeNode.Expand();
@@ -1349,11 +1349,11 @@ namespace DiagAnywhereUtility
 			bool showCurrentStatus = true;
 			bool overwriteAll=false;
 
-			if (treeViewFavorites.SelectedNode.ImageIndex == 6)
+			if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.GROUP_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode;
 			}
-			else if (treeViewFavorites.SelectedNode.ImageIndex == 8)
+			else if (treeViewFavorites.SelectedNode.ImageIndex == (int)TreeIconIndex.DEVICE_NORMAL_IDX)
 			{
 				groupTreeNode = treeViewFavorites.SelectedNode.Parent;
 			}
@@ -1457,7 +1457,7 @@ namespace DiagAnywhereUtility
 				m_dataSetFavorites.Tables[groupName].Rows.Add(newRow);
 
 				deviceTreeNode = new TreeNode(
-					ipHostName + "-[" + deviceName + "]", 8, 9);
+					ipHostName + "-[" + deviceName + "]", (int)TreeIconIndex.DEVICE_NORMAL_IDX, (int)TreeIconIndex.DEVICE_SELECT_IDX);
 				i = m_dataSetFavorites.Tables.IndexOf(groupName);
 				treeViewFavorites.BeginUpdate();
 				treeViewFavorites.Nodes[0].Nodes[i].Nodes.Add(deviceTreeNode);
